@@ -4,10 +4,7 @@
  * */
 
 using UnityEngine;
-using GameEvent ;
 using GameUtils;
-using game.unityextension ;
-using Base ;
 
 public abstract class Director : MonoBehaviour {
 	

@@ -103,6 +103,8 @@ public abstract class GamePageManager : BasePageManager
 		// Unlock listeners are added only after preload finishes and are removed in OnDestroy.
 		Messenger.AddListener (GameManager.EVENT_UNLOCK_CONTENT, OnUnlockContents);
 		Messenger.AddListener (GameManager.EVENT_UNLOCK_LEVEL, OnUnlockLevels);
+		PluginManager.Instance.OnAdsShowHandler += OnAdsShowHandler;
+		PluginManager.Instance.OnAdsRemoveHandler += OnAdsRemoveHandler;
 		// Init runs before the loading screen is removed, so the scene is ready when it appears.
 		Init ();
 		RemoveLoading ();

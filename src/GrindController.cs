@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Bone2D;
-using Facebook.MiniJSON;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using Bone2D;
 using DG.Tweening;
-using DG.Tweening.Core.Easing;
-using DG.Tweening.Plugins.Options;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;

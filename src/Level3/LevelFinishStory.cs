@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using Bone2D;
-using BaseFrame;
 namespace Level3
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Riddle;
 using System.Reflection;
 
 namespace Level3

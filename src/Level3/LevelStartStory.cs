@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Riddle;
 using DG.Tweening;
 using UnityEngine.UI;
-using SoundTimeLineTool;
 
 namespace Level3
 {

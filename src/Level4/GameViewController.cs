@@ -391,6 +391,11 @@ namespace Level4
             AudioManager.Instance.PlaySoundEffect("Vo/70", 1, 1);
         }
 
+        public void OnShoeClick(CollisionTriggerTool tool)
+        {
+            LevelPageManager.Instance.uiController.ShowSecondPopup<ShoePopup>("ShoePopup", tool.transform);
+        }
+
         public void OnClothLargeBtnClick()
         {
             ClothClickEvent(ClothTypeEnum.ClothLarge);
