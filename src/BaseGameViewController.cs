@@ -1,0 +1,195 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using DG.Tweening;
+
+/// <summary>
+/// Base of the level views on "GameView". Preloading (which may end at once) fills allToolsDic
+/// from the UI controller's tool bar and raises OnPreloaded. SetToolDone marks tools done and calls
+/// OnAllToolsDone once every tool is. Subclasses declare their own Awake, so nothing here relies on
+/// one.
+/// </summary>
+public class BaseGameViewController : BasePageManager
+{
+	public event Action OnPreloaded;
+
+	/// <summary>
+	/// The level's UI controller; the one on "Canvas" when not set.
+	/// </summary>
+	public BaseGameUIController baseUIController;
+	/// <summary>
+	/// Root of the level's play objects.
+	/// </summary>
+	public Transform container;
+	public Transform bg;
+
+	/// <summary>
+	/// Tool name → tool, the children of the tool bar.
+	/// </summary>
+	protected Dictionary<string, GameObject> allToolsDic = new Dictionary<string, GameObject> ();
+	protected Transform currentShakeTarget;
+
+	HashSet<string> m_doneTools = new HashSet<string> ();
+	bool m_allToolsDone;
+
+	protected virtual void Start ()
+	{
+		if (allToolsDic.Count == 0)
+			FillTools ();
+	}
+
+	protected override void PreLoadComplete ()
+	{
+		FillTools ();
+		base.PreLoadComplete ();
+		if (OnPreloaded != null)
+			OnPreloaded ();
+	}
+
+	void FillTools ()
+	{
+		if (baseUIController == null) {
+			GameObject canvas = GameObject.Find ("Canvas");
+			if (canvas != null)
+				baseUIController = canvas.GetComponent<BaseGameUIController> ();
+		}
+		allToolsDic.Clear ();
+		if (baseUIController == null || baseUIController.toolBar == null)
+			return;
+		foreach (Transform tool in baseUIController.toolBar)
+			allToolsDic [tool.name] = tool.gameObject;
+	}
+
+	/// <summary>
+	/// After delay, marks the tool done: its "Done" child shows, its touch is set to touchEnable,
+	/// the full-screen effect plays when showEffect, a praise when playSound. When every tool of
+	/// allToolsDic is done, OnAllToolsDone.
+	/// </summary>
+	protected void SetToolDone (string toolName, bool touchEnable = false, bool showEffect = false, float delay = 0, bool playSound = false)
+	{
+		if (delay > 0f)
+			StartCoroutine (DelayCallBack (delay, () => ToolDone (toolName, touchEnable, showEffect, playSound)));
+		else
+			ToolDone (toolName, touchEnable, showEffect, playSound);
+	}
+
+	void ToolDone (string toolName, bool touchEnable, bool showEffect, bool playSound)
+	{
+		m_doneTools.Add (toolName);
+		GameObject tool;
+		if (allToolsDic.TryGetValue (toolName, out tool) && tool != null) {
+			Transform mark = tool.transform.Find ("Done");
+			if (mark != null)
+				mark.gameObject.SetActive (true);
+			UIToolCompleteCheck check = tool.GetComponent<UIToolCompleteCheck> ();
+			if (check != null)
+				check.SetTouchEnable (touchEnable);
+		} else {
+			Debug.LogWarning ("SetToolDone: no tool " + toolName + " in the tool bar");
+		}
+
+		GamePageManager page = GamePageManager.gamePageInstance;
+		if (showEffect && page != null && page.quanpingParticle != null)
+			page.quanpingParticle.Play ();
+		if (playSound && page != null)
+			page.PlayRandomSound ();
+
+		if (m_allToolsDone || allToolsDic.Count == 0)
+			return;
+		foreach (string name in allToolsDic.Keys) {
+			if (!m_doneTools.Contains (name))
+				return;
+		}
+		m_allToolsDone = true;
+		OnAllToolsDone ();
+	}
+
+	protected virtual void OnAllToolsDone ()
+	{
+		OnGameDone ();
+	}
+
+	protected virtual void OnGameDone ()
+	{
+		if (GamePageManager.gamePageInstance != null)
+			GamePageManager.gamePageInstance.SetLevelComplete ();
+	}
+
+	protected IEnumerator DelayCallBack (float delay, Action callBack)
+	{
+		yield return new WaitForSeconds (delay);
+		if (callBack != null)
+			callBack ();
+	}
+
+	/// <summary>
+	/// The background music becomes `path` (looping), replacing the music playing; restart plays
+	/// it from the beginning even when it is already the one playing.
+	/// </summary>
+	protected void PlayBgMusicGently (string path, bool restart = false)
+	{
+		if (restart)
+			AudioManager.Instance.StopMusicByPath (path);
+		AudioManager.Instance.PlayMusic (path, 1f, true, true);
+	}
+
+	/// <summary>
+	/// Squash and stretch of target (as ShakeEvent.Shake), then callBack. The target stays
+	/// currentShakeTarget afterwards, and a shake of the currentShakeTarget is ignored until someone
+	/// clears it.
+	/// </summary>
+	protected void Shake (Transform target, Action callBack = null)
+	{
+		if (target == null || target == currentShakeTarget)
+			return;
+		currentShakeTarget = target;
+		const float changeScale = 0.15f;
+		const float during = 1f;
+		Vector3 scale = target.localScale;
+		Sequence sequence = DOTween.Sequence ();
+		if (scale.x * scale.y > 0.0f) {
+			sequence.Append (target.DOScale (new Vector3 (scale.x + changeScale, scale.y - changeScale, scale.z), during / 4));
+			sequence.Append (target.DOScale (new Vector3 (scale.x - changeScale, scale.y + changeScale, scale.z), during / 4));
+		} else {
+			sequence.Append (target.DOScale (new Vector3 (scale.x - changeScale, scale.y - changeScale, scale.z), during / 4));
+			sequence.Append (target.DOScale (new Vector3 (scale.x + changeScale, scale.y + changeScale, scale.z), during / 4));
+		}
+		sequence.Append (target.DOScale (scale, during / 3));
+		sequence.OnComplete (() => {
+			if (callBack != null)
+				callBack ();
+		});
+	}
+
+	/// <summary>
+	/// The drag hint, from the tool to its first target.
+	/// </summary>
+	protected void ShowToolTip (CollisionTriggerTool tool)
+	{
+		if (tool == null || baseUIController == null || tool.colliders == null)
+			return;
+		foreach (Collider2D target in tool.colliders) {
+			if (target != null) {
+				baseUIController.ShowHandTip (tool.transform.position, target.transform.position);
+				return;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Turns the touch on (with the tapping hand on it) or off.
+	/// </summary>
+	protected void EnableSpriteTouch (SpriteTouch touch, bool enable)
+	{
+		if (touch == null)
+			return;
+		touch.touchEnable = enable;
+		if (baseUIController == null)
+			return;
+		if (enable)
+			baseUIController.ShowHandClickTip (touch.transform.position);
+		else
+			baseUIController.HideHandClickTip ();
+	}
+}

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+
+/// <summary>
+/// String-keyed event bus. An event may have listeners of any arity; a dispatch reaches those
+/// whose parameters fit its arguments and skips the others.
+/// </summary>
+public static class Messenger
+{
+	static Dictionary<string, List<Delegate>> m_eventTable = new Dictionary<string, List<Delegate>> ();
+
+	public static void AddListener (string eventType, Action handler)
+	{
+		Add (eventType, handler);
+	}
+
+	public static void AddListener<T> (string eventType, Action<T> handler)
+	{
+		Add (eventType, handler);
+	}
+
+	public static void AddListener<T, U> (string eventType, Action<T, U> handler)
+	{
+		Add (eventType, handler);
+	}
+
+	public static void RemoveListener (string eventType, Action handler)
+	{
+		Remove (eventType, handler);
+	}
+
+	public static void RemoveListener<T> (string eventType, Action<T> handler)
+	{
+		Remove (eventType, handler);
+	}
+
+	public static void RemoveListener<T, U> (string eventType, Action<T, U> handler)
+	{
+		Remove (eventType, handler);
+	}
+
+	public static void DispatchEvent (string eventType)
+	{
+		foreach (Delegate d in Listeners (eventType)) {
+			Action a = d as Action;
+			if (a != null)
+				a ();
+		}
+	}
+
+	public static void DispatchEvent<T> (string eventType, T arg1)
+	{
+		foreach (Delegate d in Listeners (eventType)) {
+			Action<T> a = d as Action<T>;
+			if (a != null)
+				a (arg1);
+			else
+				InvokeIfFits (d, arg1);
+		}
+	}
+
+	public static void DispatchEvent<T, U> (string eventType, T arg1, U arg2)
+	{
+		foreach (Delegate d in Listeners (eventType)) {
+			Action<T, U> a = d as Action<T, U>;
+			if (a != null)
+				a (arg1, arg2);
+			else
+				InvokeIfFits (d, arg1, arg2);
+		}
+	}
+
+	static void Add (string eventType, Delegate handler)
+	{
+		if (handler == null)
+			return;
+		List<Delegate> list;
+		if (!m_eventTable.TryGetValue (eventType, out list)) {
+			list = new List<Delegate> ();
+			m_eventTable.Add (eventType, list);
+		}
+		list.Add (handler);
+	}
+
+	static void Remove (string eventType, Delegate handler)
+	{
+		List<Delegate> list;
+		if (handler == null || !m_eventTable.TryGetValue (eventType, out list))
+			return;
+		list.Remove (handler);
+		if (list.Count == 0)
+			m_eventTable.Remove (eventType);
+	}
+
+	// A copy, so listeners may add or remove listeners while the event is dispatched.
+	static Delegate[] Listeners (string eventType)
+	{
+		List<Delegate> list;
+		if (!m_eventTable.TryGetValue (eventType, out list))
+			return new Delegate[0];
+		return list.ToArray ();
+	}
+
+	// Other listeners of the same arity still get the event when every argument converts
+	// implicitly, e.g. an int progress reaches an Action<string, float>.
+	static void InvokeIfFits (Delegate d, params object[] args)
+	{
+		ParameterInfo[] ps = d.GetType ().GetMethod ("Invoke").GetParameters ();
+		if (ps.Length != args.Length)
+			return;
+		object[] values = new object[args.Length];
+		for (int i = 0; i < args.Length; i++) {
+			Type type = ps [i].ParameterType;
+			object arg = args [i];
+			if (arg == null) {
+				if (type.IsValueType && Nullable.GetUnderlyingType (type) == null)
+					return;
+			} else if (!type.IsInstanceOfType (arg)) {
+				if (!IsWidening (arg.GetType (), type))
+					return;
+				arg = Convert.ChangeType (arg, type, System.Globalization.CultureInfo.InvariantCulture);
+			}
+			values [i] = arg;
+		}
+		try {
+			d.DynamicInvoke (values);
+		} catch (TargetInvocationException e) {
+			ExceptionDispatchInfo.Capture (e.InnerException).Throw ();
+		}
+	}
+
+	static bool IsWidening (Type from, Type to)
+	{
+		bool integral = from == typeof(int) || from == typeof(short) || from == typeof(byte) || from == typeof(sbyte)
+			|| from == typeof(ushort) || from == typeof(uint) || from == typeof(long) || from == typeof(ulong);
+		if (to == typeof(float) || to == typeof(double))
+			return integral || from == typeof(float);
+		if (to == typeof(long))
+			return from == typeof(int) || from == typeof(short) || from == typeof(byte) || from == typeof(sbyte)
+				|| from == typeof(ushort) || from == typeof(uint);
+		return false;
+	}
+}

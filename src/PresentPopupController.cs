@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// The gift shown after a level while something is left to unlock. Closing it goes on to the map.
+/// </summary>
+public class PresentPopupController : BasePopUp
+{
+	/// <summary>
+	/// True once every gift has been given; the level end then goes straight to the map.
+	/// </summary>
+	public static bool AllPresentGot;
+
+	public void OnClickClose ()
+	{
+		Close ();
+	}
+
+	protected override void OnClose ()
+	{
+		base.OnClose ();
+		Loading.Create ("MapPage", 0.5f);
+	}
+}

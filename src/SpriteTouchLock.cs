@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// A lock on a sprite. Its lock mark is the child named "Lock"; it is hidden once the sprite is
+/// unlocked (UnlockManager.GetSpriteUnlockStatus).
+/// </summary>
+public class SpriteTouchLock : MonoBehaviour
+{
+	public enum LockType
+	{
+		Video
+	}
+
+	public string id;
+	public LockType lockType;
+	public IapPopUp.IapShopType iapShopType;
+
+	void Start ()
+	{
+		if (UnlockManager.instance.GetSpriteUnlockStatus (this))
+			Unlock (false);
+	}
+
+	/// <summary>
+	/// Hides the lock mark; save also records a video unlock of this sprite (24 h).
+	/// </summary>
+	public void Unlock (bool save)
+	{
+		if (save)
+			UnlockManager.instance.SaveSpriteIconUnlock (this);
+		Transform mark = transform.Find ("Lock");
+		if (mark != null)
+			mark.gameObject.SetActive (false);
+	}
+}

@@ -1,0 +1,47 @@
+// Stand-in for the studio's native plug-in bridge (ads, in-app purchase, quit): nothing is paid here.
+using System;
+using UnityEngine;
+
+public class PluginManager
+{
+	static PluginManager instance;
+
+	public static PluginManager Instance
+	{
+		get {
+			if (instance == null)
+				instance = new PluginManager();
+			return instance;
+		}
+	}
+
+	public event Action<AdType> OnAdsShowHandler;
+	public event Action<AdType> OnAdsRemoveHandler;
+
+	// No store stands behind this: the ad-removal purchase is never made.
+	public bool IsAdRemovedByIAP
+	{
+		get { return false; }
+	}
+
+	public void QuitGame()
+	{
+		Application.Quit();
+	}
+
+	// An ad has come on screen.
+	public void RaiseAdsShow(AdType type)
+	{
+		Action<AdType> handler = OnAdsShowHandler;
+		if (handler != null)
+			handler(type);
+	}
+
+	// An ad has gone away.
+	public void RaiseAdsRemove(AdType type)
+	{
+		Action<AdType> handler = OnAdsRemoveHandler;
+		if (handler != null)
+			handler(type);
+	}
+}
