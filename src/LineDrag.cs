@@ -3,9 +3,9 @@ using UnityEngine.EventSystems;
 using System;
 
 /// <summary>
-/// Dragging along a line, from where the object first was to endPoint, while its own Collider2D is
-/// enabled. OnFirstDrag is raised on the first drag, OnFinished when the end is reached; after
-/// that it no longer moves.
+/// Dragging along a line, from where the object first was to endPoint (by default its sibling
+/// "targetPos"), while its own Collider2D is enabled. OnFirstDrag is raised on the first drag,
+/// OnFinished when the end is reached; after that it no longer moves.
 /// </summary>
 public class LineDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
@@ -22,6 +22,12 @@ public class LineDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 	bool m_dragged;
 	bool m_finished;
 	Vector3 m_grab;
+
+	void Awake ()
+	{
+		if (endPoint == null && transform.parent != null)
+			endPoint = transform.parent.Find ("targetPos");
+	}
 
 	bool CanDrag ()
 	{
