@@ -473,4 +473,105 @@ public class Level12Tests : GameTest
 		// MagicController logs each knife tap as an error (a leftover debug line); nothing else fails.
 		Assert.Equal(new string[] { "[error] 1", "[error] 2", "[error] 3", "[error] 4" }, Host.Lines.Where(l => l.StartsWith("[error]")).ToArray());
 	}
+
+	// ---- scene lock, level end, interstitial ----
+
+	static void RegisterLock()
+	{
+		Host.RegisterPrefab("SceneLocked", () => new GameObject("SceneLocked", typeof(RectTransform)).AddComponent<ScenLockedController>().gameObject);
+	}
+
+	[Fact]
+	public void SceneLock_ALockedLevelStartsOnlyAfterItIsUnlocked()
+	{
+		RegisterLock();
+		LevelScene s = Level2(false);
+		Level2.GameViewController v = s.View<Level2.GameViewController>();
+		Host.Wait(1f);
+		Assert.Equal(s.canvas.transform, Find<ScenLockedController>().transform.parent);
+		// An unlock event for something else leaves the level locked.
+		UnlockManager.instance.SaveMapSceneUnlocked("Level3");
+		Messenger.DispatchEvent(GameManager.EVENT_UNLOCK_LEVEL);
+		Host.Wait(1f);
+		Assert.NotNull(Find<ScenLockedController>());
+		Assert.False(v.preLoaded);
+		Assert.False(Printed("[particle] play flash"));
+
+		// The paid store records the level and announces it.
+		UnlockManager.instance.SaveMapSceneUnlocked("Level2");
+		Messenger.DispatchEvent(GameManager.EVENT_UNLOCK_LEVEL);
+		Host.Wait(1f);
+		Assert.Null(Find<ScenLockedController>());
+		Assert.True(v.preLoaded);
+		Assert.True(Printed("[particle] play flash"));
+		NoErrors();
+
+		// Unlocked beforehand (here by the level pack): the level starts at once.
+		Host.Reset();
+		RegisterLock();
+		UnlockManager.instance.SaveUnlockAllLevel();
+		s = Level2(false);
+		Host.Wait(1f);
+		Assert.Null(Find<ScenLockedController>());
+		Assert.True(Printed("[particle] play flash"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void LevelComplete_AdvancesOnlyFromTheFurthestLevelThenPresentOrMap()
+	{
+		RegisterPresent();
+		LevelScene s = Level1();
+		Host.Wait(1f);
+		BasePageManager.sharedData.Remove("UnlockedMap");
+		GamePageManager.gamePageInstance.SetLevelComplete();
+		Host.Wait(1f);
+		Assert.NotNull(Host.Find("Canvas/BlockLayer2"));
+		Host.Wait(1.5f);
+		Assert.Null(Host.Find("Canvas/BlockLayer2"));
+		Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
+		Assert.Equal(2, BasePageManager.sharedData["UnlockedMap"]);
+		Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
+		Assert.NotNull(Find<PresentPopupController>());
+
+		// Replayed behind the furthest level, with all content bought: no advance, straight to the map.
+		BasePageManager.sharedData.Remove("UnlockedMap");
+		UnlockManager.instance.SetMapLevel(4);
+		UnlockManager.instance.SaveUnlockAllContent();
+		GamePageManager.gamePageInstance.SetLevelComplete();
+		Host.Wait(2.5f);
+		Assert.Equal(4, UnlockManager.instance.GetUnlockMapLevel());
+		Assert.False(BasePageManager.sharedData.ContainsKey("UnlockedMap"));
+		Assert.Equal(2, UnlockManager.instance.GetLvCompleteCount());
+		Host.Wait(0.5f);
+		Assert.True(Printed("[scene] MapPage"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void Interstitial_PausesTheLevelWhileItShows()
+	{
+		LevelScene s = Level1();
+		Host.Step();
+		PluginManager.Instance.RaiseAdsShow(AdType.AdTypeInterstitial);
+		Assert.Equal(0f, Time.timeScale);
+		Host.Wait(1f);
+		Assert.False(s.tools["ArmTool"].gameObject.activeInHierarchy);
+		PluginManager.Instance.RaiseAdsRemove(AdType.AdTypeInterstitial);
+		Assert.Equal(1f, Time.timeScale);
+		Host.Wait(1f);
+		Assert.True(s.tools["ArmTool"].gameObject.activeInHierarchy);
+
+		// Other ads do not pause; the plug-in's interstitial resumes by itself.
+		PluginManager.Instance.RaiseAdsShow(AdType.SEVEN_CLICKS_FULL);
+		Assert.Equal(1f, Time.timeScale);
+		AdsManager.Instance.ShowAds(AdType.AdTypeInterstitial);
+		Assert.Equal(1f, Time.timeScale);
+
+		// Once the level is gone its handlers are too.
+		Host.LoadScene("MapPage");
+		PluginManager.Instance.RaiseAdsShow(AdType.AdTypeInterstitial);
+		Assert.Equal(1f, Time.timeScale);
+		NoErrors();
+	}
 }
