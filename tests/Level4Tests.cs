@@ -149,7 +149,7 @@ public class Level4Tests : GameTest
 				Child("number" + i, numbers, Vector3.zero, false);
 			v.SizeUI = Rect("SizeUI", ui, -20);
 			Child("Mask", v.SizeUI, Vector3.zero);
-			Child("BackButton", v.SizeUI, Vector3.zero, false);
+			Btn("BackButton", v.SizeUI, v.ShowClothUI).gameObject.SetActive(false);
 			v.SizeGroup = Child("Sizes", v.SizeUI, Vector3.zero).transform;
 			foreach (string n in new string[] { "S", "M", "L" }) {
 				GameObject b = LevelScene.UI(n, v.SizeGroup);
@@ -380,6 +380,84 @@ public class Level4Tests : GameTest
 		Until(() => popup == null);
 		Until(() => v.Evaluate.localScale == Vector3.one);
 		Assert.Contains(Host.Lines, l => l.StartsWith("[particle] play bigRandomParticle"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void WrongDressSizesPlayTheirJokeAndFitAgainWithoutWalking()
+	{
+		Build();
+		Host.Step();
+		// As after the shoes.
+		v.SizeUI.Find("BackButton").gameObject.SetActive(true);
+		Tap("BottomUI/Large");
+		Until(() => Shown(v.SizeUI));
+		Tap("SizeUI/Sizes/L");
+		Assert.Equal("7walk", Clip());
+		Host.Wait(1f);
+		Assert.Equal("8wedding veil1L_1_73", Clip());
+		Until(() => Shown(v.SizeUI));
+		Assert.Equal("8wedding veil1L_2", Clip());
+		Host.Wait(2f);
+		Assert.True(Printed("[audio] play Vo/73"));
+		Assert.True(Printed("[audio] play scared"));
+		Assert.False(v.BeltTouch.touchEnable);
+
+		Tap("SizeUI/BackButton");
+		Until(() => Shown(v.BottomUI));
+		Tap("BottomUI/Small");
+		Until(() => Shown(v.SizeUI));
+		Tap("SizeUI/Sizes/S");
+		Assert.Equal("10wedding veilS3_1_74", Clip());
+		Until(() => Shown(v.SizeUI));
+		Assert.Equal("10wedding veilS3_2", Clip());
+		Host.Wait(2f);
+		Assert.True(Printed("[audio] play Vo/74"));
+		Assert.False(v.BowTouch.touchEnable);
+		// Still in the room: the right size needs no walk.
+		Tap("SizeUI/Sizes/M");
+		Assert.True(v.BowTouch.touchEnable);
+		Assert.Equal("10wedding veilS3_2", Clip());
+		Assert.Equal(Vector3.zero, v.Evaluate.localScale);
+		NoErrors();
+	}
+
+	// Opens the popup, taps once, and closes it before it is done.
+	void CloseEarly(SpriteTouch opener, string name)
+	{
+		Until(() => opener.touchEnable);
+		Host.Click(opener.gameObject);
+		GameObject popup = Host.Find("Canvas/" + name);
+		Until(() => popup.transform.Find("Hand").gameObject.activeSelf);
+		Host.Click(popup.transform.Find("Touch").gameObject);
+		popup.GetComponent<BasePopUp>().Close();
+		Until(() => popup == null);
+	}
+
+	[Fact]
+	public void PopupsClosedBeforeTheyAreDoneLeaveTheirStepOpen()
+	{
+		Build();
+		Host.Step();
+		Tap("BottomUI/Large");
+		Until(() => Shown(v.SizeUI));
+		Tap("SizeUI/Sizes/M");
+		CloseEarly(v.BeltTouch, "BeltPopup");
+		Assert.True(v.BeltTouch.touchEnable);
+		Assert.True(s.canvas.transform.Find("HandClickTip").gameObject.activeSelf);
+		Tap("BottomUI/Small");
+		Until(() => Shown(v.SizeUI));
+		Tap("SizeUI/Sizes/M");
+		CloseEarly(v.BowTouch, "BowPopup");
+		Assert.True(v.BowTouch.touchEnable);
+		Assert.True(s.canvas.transform.Find("HandClickTip").gameObject.activeSelf);
+		v.OnShoeClick(v.ShoeTool);
+		Host.Step();
+		Host.Find("Canvas/ShoePopup").GetComponent<BasePopUp>().Close();
+		Host.Wait(2f);
+		Assert.Equal(Vector3.zero, v.Evaluate.localScale);
+		Assert.False(Printed("[particle] play Bling"));
+		Assert.DoesNotContain(Host.Lines, l => l.StartsWith("[particle] play bigRandomParticle"));
 		NoErrors();
 	}
 }
