@@ -5,12 +5,18 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Every test starts from an empty engine: no objects, scenes, prefabs, prefs or printed lines.
+// Every test starts from an empty engine (no objects, scenes, prefabs, prefs or printed lines) and
+// from the store keys and level that Launch rewrites.
 public abstract class GameTest : IDisposable
 {
 	protected GameTest()
 	{
 		Host.Reset();
+		UnlockManager.full_version = "full_version";
+		UnlockManager.all_content = "all_content";
+		UnlockManager.all_level = "all_level";
+		UnlockManager.no_ads = "no_ads";
+		UnlockManager.currentLv = 1;
 	}
 
 	public void Dispose()

@@ -18,10 +18,12 @@ public class PluginManager
 	public event Action<AdType> OnAdsShowHandler;
 	public event Action<AdType> OnAdsRemoveHandler;
 
-	// No store stands behind this: the ad-removal purchase is never made.
+	// No store stands behind this: nothing here makes the ad-removal purchase.
+	bool adRemoved;
+
 	public bool IsAdRemovedByIAP
 	{
-		get { return false; }
+		get { return adRemoved; }
 	}
 
 	public void QuitGame()
