@@ -121,7 +121,7 @@ public static class Scenes
 		GameObject root = new GameObject ("RateUsPopUp", typeof(RectTransform));
 		RateUsPopUp popup = root.AddComponent<RateUsPopUp> ();
 		PopupButton (root, "Rate", -150).onClick.AddListener (popup.OnClickRate);
-		PopupButton (root, "Close", 150).onClick.AddListener (popup.OnClickClose);
+		PopupButton (root, "Close", 150).onClick.AddListener (popup.Close);
 		return root;
 	}
 

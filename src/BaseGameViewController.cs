@@ -107,7 +107,6 @@ public class BaseGameViewController : BasePageManager
 
 	protected virtual void OnAllToolsDone ()
 	{
-		OnGameDone ();
 	}
 
 	protected virtual void OnGameDone ()

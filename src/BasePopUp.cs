@@ -125,12 +125,7 @@ public class BasePopUp : MonoBehaviour
 	/// </summary>
 	protected void ShowParticle (Vector3 pos)
 	{
-		GamePageManager page = GamePageManager.gamePageInstance;
-		if (page != null && page.quanpingsmallParticle != null) {
-			page.PlayQuanpingsmallParticleAt (pos);
-		} else {
-			AudioManager.Instance.PlaySoundEffect ("UI/shiny");
-		}
+		GamePageManager.gamePageInstance.PlayQuanpingsmallParticleAt (pos);
 	}
 
 	/// <summary>

@@ -10,11 +10,6 @@ public class PresentPopupController : BasePopUp
 	/// </summary>
 	public static bool AllPresentGot;
 
-	public void OnClickClose ()
-	{
-		Close ();
-	}
-
 	protected override void OnClose ()
 	{
 		base.OnClose ();

@@ -12,8 +12,4 @@ public class RateUsPopUp : BasePopUp
 		Close ();
 	}
 
-	public void OnClickClose ()
-	{
-		Close ();
-	}
 }

@@ -258,7 +258,7 @@ public class PartsTests : GameTest
 	{
 		Bone2D.Armature arm = Add<Bone2D.Armature>(name, parent);
 		arm.textureFrames.materials = textures.Select(t => {
-			Material m = new Material(Shader.Find("Sprites/Default"));
+			Material m = new Material();
 			m.mainTexture = new Texture2D(4, 4);
 			m.mainTexture.name = t;
 			return m;

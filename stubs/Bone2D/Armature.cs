@@ -35,10 +35,6 @@ namespace Bone2D
 			}
 		}
 
-		// The clip playing or last played (null before any), and its time.
-		public string currentAnimation { get { return m_playing < 0 ? null : anims[m_playing]; } }
-		public float currentTime { get { return m_time; } }
-
 		// crossFade: a blend time; there are no poses to blend here, so the clip starts at once.
 		public void PlayAnimation(string animName, Action onComplete = null, float crossFade = 0f)
 		{

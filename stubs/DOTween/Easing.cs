@@ -18,8 +18,6 @@ namespace DG.Tweening
 				return 1f;
 			float u;
 			switch (ease) {
-			case Ease.InQuad:
-				return t * t;
 			case Ease.OutQuad:
 				return -t * (t - 2f);
 			case Ease.InOutSine:

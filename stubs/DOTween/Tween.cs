@@ -11,7 +11,7 @@ namespace DG.Tweening
 
 	public enum Ease
 	{
-		Linear, InQuad, OutQuad, InOutSine, OutCubic, OutQuart, InOutQuart, OutCirc, InBack, OutBack, InElastic, OutElastic
+		Linear, OutQuad, InOutSine, OutCubic, OutQuart, InOutQuart, OutCirc, InBack, OutBack, InElastic, OutElastic
 	}
 
 	public enum LoopType { Restart, Yoyo }

@@ -9,7 +9,6 @@ namespace Spine
 		internal TrackEntry next;
 		internal bool ended;
 
-		public int TrackIndex { get; internal set; }
 		public Animation Animation { get; internal set; }
 		public bool Loop { get; set; }
 		// Seconds still to wait before the entry starts playing.
@@ -130,7 +129,6 @@ namespace Spine
 			if (animation == null)
 				throw new ArgumentException("Animation not found: " + animationName, "animationName");
 			TrackEntry entry = new TrackEntry();
-			entry.TrackIndex = trackIndex;
 			entry.Animation = animation;
 			entry.Loop = loop;
 			return entry;

@@ -69,13 +69,7 @@ namespace Spine
 
 	public class Skin
 	{
-		public string name;
 		readonly List<KeyValuePair<int, Attachment>> attachments = new List<KeyValuePair<int, Attachment>>();
-
-		public Skin(string name)
-		{
-			this.name = name;
-		}
 
 		// Adds (or replaces) the attachment named `attachmentName` for the slot.
 		public void AddAttachment(int slotIndex, string attachmentName, Attachment attachment)
@@ -114,7 +108,7 @@ namespace Spine
 		public string name;
 		public ExposedList<Animation> animations = new ExposedList<Animation>();
 		public ExposedList<SlotData> slots = new ExposedList<SlotData>();
-		public Skin defaultSkin = new Skin("default");
+		public Skin defaultSkin = new Skin();
 
 		public Animation FindAnimation(string animationName)
 		{

@@ -45,35 +45,14 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Engine.FindMessage(GetType(), methodName, value, value != null);
-            IEnumerator e = m == null ? null : m.Invoke(this, m.GetParameters().Length == 1 ? new object[] { value } : null) as IEnumerator;
-            if (e == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            Coroutine co = StartCoroutine(e);
-            if (co != null) co.methodName = methodName;
-            return co;
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in Engine.coroutines) if (co.owner == this && co.root == routine) co.done = true;
-        }
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null && routine.owner == this) routine.done = true;
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in Engine.coroutines) if (co.owner == this && co.methodName == methodName) co.done = true;
         }
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in Engine.coroutines) if (ReferenceEquals(co.owner, this)) co.done = true;
         }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -95,37 +74,19 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal string methodName;
         internal bool done;
         internal int lastFrame = -1;
         internal bool endOfFrame;
         internal double resumeAt = -1;
         internal Coroutine waitFor;
-        internal AsyncOperation waitOp;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            root = routine;
             stack.Push(routine);
         }
 
@@ -135,7 +96,6 @@ namespace UnityEngine
             {
                 if (endOfFrame) return false;
                 if (waitFor != null) return waitFor.done;
-                if (waitOp != null) return waitOp.isDone;
                 if (resumeAt >= 0) return Engine.time >= resumeAt - 1e-6;
                 return true;
             }
@@ -228,14 +188,6 @@ namespace UnityEngine
             {
                 MakeRect(g);
                 if (type == typeof(RectTransform)) return g.tr;
-            }
-            if (withRequirements)
-            {
-                foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                {
-                    if (req.m_Type0 != null && g.GetComponent(req.m_Type0) == null) AddComponent(g, req.m_Type0, true);
-                    if (req.m_Type1 != null && g.GetComponent(req.m_Type1) == null) AddComponent(g, req.m_Type1, true);
-                }
             }
             GameObject saved = constructingFor;
             constructingFor = g;
@@ -346,7 +298,6 @@ namespace UnityEngine
             co.lastFrame = frameCount;
             co.endOfFrame = false;
             co.waitFor = null;
-            co.waitOp = null;
             co.resumeAt = -1;
             while (!co.done)
             {
@@ -367,7 +318,6 @@ namespace UnityEngine
                 if (cur is WaitForSeconds) { co.resumeAt = time + ((WaitForSeconds)cur).seconds; return; }
                 if (cur is WaitForEndOfFrame) { co.endOfFrame = true; return; }
                 if (cur is Coroutine) { co.waitFor = (Coroutine)cur; return; }
-                if (cur is AsyncOperation) { co.waitOp = (AsyncOperation)cur; return; }
                 if (cur is IEnumerator) { co.stack.Push((IEnumerator)cur); continue; }
                 return;
             }

@@ -7,7 +7,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -17,11 +16,6 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { calls.Clear(); }
 
         internal void Add(Delegate d) { if (d != null) calls.Add(d); }
-        internal void Remove(Delegate d)
-        {
-            int i = calls.FindIndex(c => c.Equals(d));
-            if (i >= 0) calls.RemoveAt(i);
-        }
 
         // A copy for Instantiate: listeners on copied objects are pointed at the copies.
         internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
@@ -44,7 +38,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke()
         {
             foreach (Delegate d in calls.ToArray()) ((UnityAction)d)();
@@ -55,7 +48,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in calls.ToArray()) ((UnityAction<T0>)d)(arg0);
@@ -66,7 +58,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (Delegate d in calls.ToArray()) ((UnityAction<T0, T1>)d)(arg0, arg1);
@@ -98,26 +89,13 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public InputButton button { get; set; }
-        public int pointerId { get; set; }
-        public int clickCount { get; set; }
-        public bool dragging { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject pointerEnter { get; set; }
     }
 
     // Unity's rule: the nearest object from `target` upwards with an active, enabled handler of that kind gets it.

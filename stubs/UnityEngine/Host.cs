@@ -67,9 +67,7 @@ namespace UnityEngine
         public static void Key(KeyCode key)
         {
             Input.keysDown.Add(key);
-            Input.keysHeld.Add(key);
-            try { Step(); }
-            finally { Input.keysHeld.Remove(key); }
+            Step();
         }
 
         // "Root/Child/Grandchild" from the scene roots, inactive objects too; null when missing.
@@ -95,31 +93,23 @@ namespace UnityEngine
 
         public static void Click(string path) { Click(Require(path)); }
 
-        // Pointer down, up and click at the object's position, each to the nearest handler from it upwards; then a frame
-        // in which GetMouseButtonDown(0) and GetMouseButtonUp(0) are true.
+        // Pointer down, up and click at the object's position, each to the nearest handler from it upwards; then a frame.
         public static void Click(GameObject go)
         {
             if (go == null) throw new ArgumentNullException("go");
             Vector3 p = go.transform.position;
             Vector2 pos = new Vector2(p.x, p.y);
             Input.mouse = new Vector3(p.x, p.y, 0);
-            Input.mouseDown[0] = true;
-            Input.mouseUp[0] = true;
             PointerEventData e = new PointerEventData(EventSystem.current);
             e.position = pos;
-            e.pressPosition = pos;
-            e.clickCount = 1;
-            e.pointerEnter = go;
-            e.pointerPress = PointerEvents.Bubble<IPointerDownHandler>(go, e, (h, d) => h.OnPointerDown(d));
+            PointerEvents.Bubble<IPointerDownHandler>(go, e, (h, d) => h.OnPointerDown(d));
             PointerEvents.Bubble<IPointerUpHandler>(go, e, (h, d) => h.OnPointerUp(d));
             PointerEvents.Bubble<IPointerClickHandler>(go, e, (h, d) => h.OnPointerClick(d));
             Step();
         }
 
-        public static void Drag(string path, Vector3 worldTo, float seconds = 0.5f) { Drag(Require(path), worldTo, seconds); }
-
         // Mouse down at the object; PointerDown, BeginDrag; a Drag event and a frame for each 1/60 s with the mouse moving
-        // in a straight line to worldTo; mouse up, EndDrag, PointerUp and one more frame (GetMouseButtonUp(0) true).
+        // in a straight line to worldTo; mouse up, EndDrag, PointerUp and one more frame.
         public static void Drag(GameObject go, Vector3 worldTo, float seconds = 0.5f)
         {
             if (go == null) throw new ArgumentNullException("go");
@@ -128,34 +118,23 @@ namespace UnityEngine
             Vector2 end = new Vector2(worldTo.x, worldTo.y);
             Input.mouse = new Vector3(start.x, start.y, 0);
             Input.mouseHeld[0] = true;
-            Input.mouseDown[0] = true;
             PointerEventData e = new PointerEventData(EventSystem.current);
             e.position = start;
-            e.pressPosition = start;
-            e.pointerEnter = go;
-            e.pointerPress = PointerEvents.Bubble<IPointerDownHandler>(go, e, (h, d) => h.OnPointerDown(d));
+            PointerEvents.Bubble<IPointerDownHandler>(go, e, (h, d) => h.OnPointerDown(d));
             GameObject dragGo = PointerEvents.HandlerObject<IDragHandler>(go);
-            e.pointerDrag = dragGo;
-            e.dragging = true;
             PointerEvents.Execute<IBeginDragHandler>(dragGo, e, (h, d) => h.OnBeginDrag(d));
             int frames = Math.Max(1, (int)Math.Round(seconds * 60f));
-            Vector2 prev = start;
             try
             {
                 for (int i = 1; i <= frames; i++)
                 {
                     Vector2 pos = Vector2.LerpUnclamped(start, end, (float)i / frames);
-                    e.delta = pos - prev;
                     e.position = pos;
-                    prev = pos;
                     Input.mouse = new Vector3(pos.x, pos.y, 0);
                     PointerEvents.Execute<IDragHandler>(dragGo, e, (h, d) => h.OnDrag(d));
                     Step();
                 }
-                e.delta = Vector2.zero;
-                e.dragging = false;
                 Input.mouseHeld[0] = false;
-                Input.mouseUp[0] = true;
                 PointerEvents.Execute<IEndDragHandler>(dragGo, e, (h, d) => h.OnEndDrag(d));
                 PointerEvents.Bubble<IPointerUpHandler>(go, e, (h, d) => h.OnPointerUp(d));
             }

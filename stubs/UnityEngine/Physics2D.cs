@@ -17,11 +17,6 @@ namespace UnityEngine
             return ContainsLocal(new Vector2(local.x - offset.x, local.y - offset.y));
         }
 
-        public bool IsTouching(Collider2D other)
-        {
-            return isActiveAndEnabled && other != null && other.isActiveAndEnabled && Physics2D.Overlaps(this, other);
-        }
-
         internal abstract bool ContainsLocal(Vector2 p);
         internal abstract Rect WorldBox();
     }
@@ -69,17 +64,6 @@ namespace UnityEngine
     public static class Physics2D
     {
         static Dictionary<long, KeyValuePair<Collider2D, Collider2D>> touching = new Dictionary<long, KeyValuePair<Collider2D, Collider2D>>();
-
-        public static Collider2D OverlapPoint(Vector2 point)
-        {
-            foreach (Collider2D c in LiveColliders()) if (c.OverlapPoint(point)) return c;
-            return null;
-        }
-
-        public static Collider2D[] OverlapPointAll(Vector2 point)
-        {
-            return LiveColliders().FindAll(c => c.OverlapPoint(point)).ToArray();
-        }
 
         static List<Collider2D> LiveColliders()
         {

@@ -2,23 +2,17 @@
 // camera, time, input, application, debug, PlayerPrefs, Resources and scenes.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        Escape = 27, A = 97, Q = 113, W = 119
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+        Android = 11, LinuxPlayer = 13
     }
 
     // ---------------------------------------------------------------- assets
@@ -26,20 +20,13 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         internal float lengthField;
-        internal int frequencyField = 44100;
-        internal int channelsField = 1;
 
         public float length { get { return lengthField; } }
-        public int frequency { get { return frequencyField; } }
-        public int channels { get { return channelsField; } }
-        public int samples { get { return (int)(lengthField * frequencyField); } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             AudioClip c = new AudioClip();
             c.name = name;
-            c.frequencyField = frequency;
-            c.channelsField = channels;
             c.lengthField = frequency > 0 ? (float)lengthSamples / frequency : 0f;
             return c;
         }
@@ -58,55 +45,21 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
         public Rect rect;
-        public Vector2 pivot;
-        public float pixelsPerUnit = 100f;
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            Sprite s = new Sprite();
-            s.texture = texture;
-            s.rect = rect;
-            s.pivot = pivot;
-            s.pixelsPerUnit = pixelsPerUnit;
-            if (texture != null) s.name = texture.name;
-            return s;
-        }
     }
 
     public class TextAsset : Object
     {
         string content;
 
-        public TextAsset() : this("") { }
         public TextAsset(string text) { content = text ?? ""; }
 
-        public string text { get { return content; } }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(content); } }
         public override string ToString() { return content; }
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { Shader s = new Shader(); s.name = name; return s; }
     }
 
     public class Material : Object
     {
-        public Shader shader;
         public Texture mainTexture;
-        public Color color = Color.white;
-
-        public Material(Shader shader) { this.shader = shader; if (shader != null) name = shader.name; }
-        public Material(Material source)
-        {
-            shader = source.shader;
-            mainTexture = source.mainTexture;
-            color = source.color;
-            name = source.name;
-        }
     }
 
     // ---------------------------------------------------------------- components
@@ -114,35 +67,15 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] bool enabledField = true;
-        [SerializeField] Material sharedMat;
-        [NonSerialized] bool ownMaterial;
-
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public bool enabled { get { return enabledField; } set { enabledField = value; } }
-        public Material sharedMaterial { get { return sharedMat; } set { sharedMat = value; ownMaterial = false; } }
-        // As in Unity, reading `material` gives this renderer its own copy.
-        public Material material
-        {
-            get
-            {
-                if (sharedMat != null && !ownMaterial) { sharedMat = new Material(sharedMat); ownMaterial = true; }
-                return sharedMat;
-            }
-            set { sharedMat = value; ownMaterial = true; }
-        }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
     }
-
-    public class MeshRenderer : Renderer { }
 
     public class Animator : Behaviour
     {
@@ -152,7 +85,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume = 1f;
-        public static bool pause;
     }
 
     public class AudioSource : Behaviour
@@ -160,30 +92,25 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
-        public float pitch = 1f;
-        public bool mute;
         public bool playOnAwake = true;
 
         [NonSerialized] bool playing;
-        [NonSerialized] bool paused;
         [NonSerialized] double startedAt;
-        [NonSerialized] double pausedElapsed;
         [NonSerialized] double oneShotsEnd = -1;
         [NonSerialized] AudioClip lastOneShot;
 
         bool MainPlaying
         {
-            get { return playing && !paused && clip != null && (loop || Engine.unscaledTime - startedAt < clip.length - 1e-9); }
+            get { return playing && clip != null && (loop || Engine.unscaledTime - startedAt < clip.length - 1e-9); }
         }
 
         // Until stopped, or until the clip's length has passed (unscaled time) when it does not loop.
-        public bool isPlaying { get { return MainPlaying || (!paused && Engine.unscaledTime < oneShotsEnd - 1e-9); } }
+        public bool isPlaying { get { return MainPlaying || Engine.unscaledTime < oneShotsEnd - 1e-9; } }
 
         public void Play()
         {
             if (clip == null) return;
             playing = true;
-            paused = false;
             startedAt = Engine.unscaledTime;
             Host.Print("[audio] play " + clip.name);
         }
@@ -202,35 +129,17 @@ namespace UnityEngine
             bool was = isPlaying;
             AudioClip named = MainPlaying ? clip : lastOneShot;
             playing = false;
-            paused = false;
             oneShotsEnd = -1;
             if (was) Host.Print("[audio] stop " + (named != null ? named.name : ""));
         }
 
-        public void Pause()
-        {
-            if (!playing || paused) return;
-            paused = true;
-            pausedElapsed = Engine.unscaledTime - startedAt;
-        }
-
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false;
-            startedAt = Engine.unscaledTime - pausedElapsed;
-        }
-
         internal override void EngineEnable() { if (playOnAwake && clip != null) Play(); }
-        internal override void EngineDisable() { playing = false; paused = false; oneShotsEnd = -1; }
+        internal override void EngineDisable() { playing = false; oneShotsEnd = -1; }
     }
 
     public class ParticleSystem : Component
     {
         [NonSerialized] bool playing;
-
-        public bool isPlaying { get { return playing; } }
-        public bool isStopped { get { return !playing; } }
 
         public void Play() { Play(true); }
         public void Play(bool withChildren)
@@ -265,12 +174,6 @@ namespace UnityEngine
     {
         static Camera mainCam;
 
-        public bool orthographic = true;
-        public float orthographicSize = 5f;
-        public Color backgroundColor = Color.black;
-
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
-
         // The first enabled camera tagged "MainCamera"; one is created when there is none.
         public static Camera main
         {
@@ -293,28 +196,15 @@ namespace UnityEngine
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 p) { return new Vector3(p.x, p.y, 0); }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x, p.y, 0); }
 
         internal static void ResetMain() { mainCam = null; }
     }
 
     // ---------------------------------------------------------------- static services
 
-    public static class Screen
-    {
-        public static int width { get { return 1920; } }
-        public static int height { get { return 1080; } }
-    }
-
     public static class Time
     {
-        public static float time { get { return (float)Engine.time; } }
-        public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
-        public static float realtimeSinceStartup { get { return (float)Engine.unscaledTime; } }
         public static float deltaTime { get { return Engine.FrameTime * Engine.timeScale; } }
-        public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-        public static float fixedDeltaTime { get { return 0.02f; } }
-        public static int frameCount { get { return Engine.frameCount; } }
         public static float timeScale
         {
             get { return Engine.timeScale; }
@@ -325,33 +215,23 @@ namespace UnityEngine
     public static class Input
     {
         internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        internal static HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         internal static bool[] mouseHeld = new bool[3];
-        internal static bool[] mouseDown = new bool[3];
-        internal static bool[] mouseUp = new bool[3];
         internal static Vector3 mouse;
 
         public static bool multiTouchEnabled { get; set; }
         public static Vector3 mousePosition { get { return mouse; } }
-        public static int touchCount { get { return 0; } }
 
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && mouseHeld[button]; }
-        public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && mouseDown[button]; }
-        public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && mouseUp[button]; }
 
         internal static void EndFrame()
         {
             keysDown.Clear();
-            Array.Clear(mouseDown, 0, 3);
-            Array.Clear(mouseUp, 0, 3);
         }
 
         internal static void Reset()
         {
             EndFrame();
-            keysHeld.Clear();
             Array.Clear(mouseHeld, 0, 3);
             mouse = Vector3.zero;
             multiTouchEnabled = false;
@@ -362,9 +242,6 @@ namespace UnityEngine
     {
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
 
         public static void OpenURL(string url) { Host.Print("[open] " + url); }
         public static void Quit() { Host.Print("[quit]"); Host.quit = true; }
@@ -375,15 +252,8 @@ namespace UnityEngine
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 
         public static void Log(object message) { Host.Print("[log] " + Text(message)); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Host.Print("[warning] " + Text(message)); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Host.Print("[error] " + Text(message)); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void LogException(Exception exception) { Host.Print("[error] " + exception); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
     }
 
     // In memory, for the process (Host.Reset clears it).
@@ -398,13 +268,6 @@ namespace UnityEngine
             return prefs.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
         }
         public static void SetInt(string key, int value) { prefs[key] = value; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            return prefs.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-        public static void SetFloat(string key, float value) { prefs[key] = value; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
@@ -413,7 +276,6 @@ namespace UnityEngine
         }
         public static void SetString(string key, string value) { prefs[key] = value; }
         public static bool HasKey(string key) { return prefs.ContainsKey(key); }
-        public static void DeleteKey(string key) { prefs.Remove(key); }
         public static void DeleteAll() { prefs.Clear(); }
         public static void Save() { }
     }
@@ -457,7 +319,10 @@ namespace UnityEngine
             Texture2D tex = new Texture2D(100, 100);
             tex.name = path;
             if (type == typeof(Texture2D)) return tex;
-            return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+            Sprite s = new Sprite();
+            s.name = path;
+            s.rect = new Rect(0, 0, tex.width, tex.height);
+            return s;
         }
 
         static GameObject PrefabAsset(string name)
@@ -507,19 +372,6 @@ namespace UnityEngine
         public void Dispose() { }
     }
 
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className) { }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; }
-
-        public AsyncOperation() { allowSceneActivation = true; }
-    }
 }
 
 namespace UnityEngine.SceneManagement
@@ -531,8 +383,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name) { sceneName = name; }
 
         public string name { get { return sceneName ?? ""; } }
-        public bool isLoaded { get { return sceneName != null; } }
-        public bool IsValid() { return sceneName != null; }
     }
 
     // Loading (at the end of the frame) destroys all but DontDestroyOnLoad objects and runs the registered builder.
@@ -541,33 +391,17 @@ namespace UnityEngine.SceneManagement
         static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static string active = "";
         static string pending;
-        static AsyncOperation pendingOp;
 
         public static Scene GetActiveScene() { return new Scene(active); }
 
-        public static void LoadScene(string sceneName)
-        {
-            pending = sceneName;
-            pendingOp = null;
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            pending = sceneName;
-            pendingOp = new AsyncOperation();
-            return pendingOp;
-        }
+        public static void LoadScene(string sceneName) { pending = sceneName; }
 
         internal static void RunPendingLoad()
         {
             if (pending == null) return;
-            if (pendingOp != null && !pendingOp.allowSceneActivation) { pendingOp.progress = 0.9f; return; }
             string name = pending;
-            AsyncOperation op = pendingOp;
             pending = null;
-            pendingOp = null;
             LoadNow(name);
-            if (op != null) { op.progress = 1f; op.isDone = true; }
         }
 
         internal static void LoadNow(string name)
@@ -586,7 +420,6 @@ namespace UnityEngine.SceneManagement
             scenes.Clear();
             active = "";
             pending = null;
-            pendingOp = null;
         }
     }
 }

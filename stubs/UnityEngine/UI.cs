@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.UI): Graphic, Image, RawImage, Text, Button, Toggle; and CanvasGroup.
+// Stand-in for the Unity engine (UnityEngine.UI): Graphic, Image, RawImage, Text, Button, Toggle.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -9,19 +9,13 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
-        public Material material;
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         public Sprite sprite;
-        public Type type = Type.Simple;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
 
         public void SetNativeSize()
         {
@@ -30,10 +24,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : Graphic
-    {
-        public Texture texture;
-    }
+    public class RawImage : Graphic { }
 
     public class Text : Graphic
     {
@@ -81,21 +72,9 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetIsOnWithoutNotify(bool value) { m_IsOn = value; }
-
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (IsActive() && interactable) isOn = !isOn;
         }
-    }
-}
-
-namespace UnityEngine
-{
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
