@@ -11,5 +11,4 @@ public class RateUsPopUp : BasePopUp
 		UnlockManager.instance.SaveRateused ();
 		Close ();
 	}
-
 }
