@@ -143,18 +143,7 @@ public class BaseGameViewController : BasePageManager
 		if (target == null || target == currentShakeTarget)
 			return;
 		currentShakeTarget = target;
-		const float changeScale = 0.15f;
-		const float during = 1f;
-		Vector3 scale = target.localScale;
-		Sequence sequence = DOTween.Sequence ();
-		if (scale.x * scale.y > 0.0f) {
-			sequence.Append (target.DOScale (new Vector3 (scale.x + changeScale, scale.y - changeScale, scale.z), during / 4));
-			sequence.Append (target.DOScale (new Vector3 (scale.x - changeScale, scale.y + changeScale, scale.z), during / 4));
-		} else {
-			sequence.Append (target.DOScale (new Vector3 (scale.x - changeScale, scale.y - changeScale, scale.z), during / 4));
-			sequence.Append (target.DOScale (new Vector3 (scale.x + changeScale, scale.y + changeScale, scale.z), during / 4));
-		}
-		sequence.Append (target.DOScale (scale, during / 3));
+		Sequence sequence = BasePopUp.Squash (target, 0.15f, 1f);
 		sequence.OnComplete (() => {
 			if (callBack != null)
 				callBack ();

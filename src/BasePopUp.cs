@@ -191,6 +191,21 @@ public class BasePopUp : MonoBehaviour
 			return;
 		currentShakeTarget = target;
 
+		Sequence sequence = Squash (target, changeScale, during);
+		sequence.Play ();
+		sequence.OnComplete (() => {
+			if (currentShakeTarget == target)
+				currentShakeTarget = null;
+			if (callBack != null)
+				callBack ();
+		});
+	}
+
+	/// <summary>
+	/// The squash and stretch of ShakeEvent.Shake on target, back to its scale at the end.
+	/// </summary>
+	internal static Sequence Squash (Transform target, float changeScale, float during)
+	{
 		Vector3 scale = target.localScale;
 		Sequence sequence = DOTween.Sequence ();
 		if (scale.x * scale.y > 0.0f) {
@@ -201,13 +216,7 @@ public class BasePopUp : MonoBehaviour
 			sequence.Append (target.DOScale (new Vector3 (scale.x + changeScale, scale.y + changeScale, scale.z), during / 4));
 		}
 		sequence.Append (target.DOScale (scale, during / 3));
-		sequence.Play ();
-		sequence.OnComplete (() => {
-			if (currentShakeTarget == target)
-				currentShakeTarget = null;
-			if (callBack != null)
-				callBack ();
-		});
+		return sequence;
 	}
 
 	/// <summary>
