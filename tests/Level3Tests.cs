@@ -21,47 +21,30 @@ public class Level3Tests : GameTest
 	Slot gold3, silver3, gold2, latch1, dust, bigGem, smallGem;
 	Transform[] bars;
 
-	static GameObject Go(string name, Transform parent, float x, float y)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.SetParent(parent, false);
-		go.transform.localPosition = new Vector3(x, y, 0);
-		return go;
-	}
-
-	// A tool's target: a box collider with the "Arrow" the level hides.
-	static BoxCollider2D Target(string name, Transform parent, float x, float y)
-	{
-		GameObject go = Go(name, parent, x, y);
-		Go("Arrow", go.transform, 0, 0);
-		return go.AddComponent<BoxCollider2D>();
-	}
-
 	static Slot NewSlot(string name, Transform parent, float x, float y, float alpha, int displays = 0)
 	{
-		Slot slot = Go(name, parent, x, y).AddComponent<Slot>();
+		Slot slot = LevelScene.Go(name, parent, x, y).AddComponent<Slot>();
 		slot.color = new Color(1, 1, 1, alpha);
 		for (int i = 0; i < displays; i++)
-			Go("gem" + i, slot.transform, 0, 0);
+			LevelScene.Go("gem" + i, slot.transform, 0, 0);
 		return slot;
 	}
 
 	// A dropper off screen on the right: pliers armature with the clip's target and its water slot.
 	static SpriteDrag Dropper(string name, float y, Collider2D drop, UnityAction<GameObject, GameObject> hover, out Collider2D clipTarget)
 	{
-		GameObject go = Go(name, null, 8, y);
+		GameObject go = LevelScene.Go(name, null, 8, y);
 		SpriteDrag drag = go.AddComponent<SpriteDrag>();
 		go.AddComponent<CircleCollider2D>().enabled = false;
 		SpriteDragHoverListener listener = go.AddComponent<SpriteDragHoverListener>();
 		listener.specifiedTargets = new Collider2D[] { drop };
 		listener.onHover.AddListener(hover);
-		Armature pliers = Go("pliers", go.transform, 0, 0).AddComponent<Armature>();
+		Armature pliers = LevelScene.Go("pliers", go.transform, 0, 0).AddComponent<Armature>();
 		pliers.anims = new string[] { "work", "standby2" };
 		pliers.animLengths = new float[] { 1f, 1f };
-		NewSlot("goldwater1", Go("slots", pliers.transform, 0, 0).transform, 0, 0, 1);
-		clipTarget = Target("Clip", pliers.transform, 0, 0);
-		Go("water_" + name, go.transform, 0, 0).AddComponent<ParticleSystem>();
+		NewSlot("goldwater1", LevelScene.Go("slots", pliers.transform, 0, 0).transform, 0, 0, 1);
+		clipTarget = LevelScene.Target("Clip", pliers.transform, 0, 0);
+		LevelScene.Go("water_" + name, go.transform, 0, 0).AddComponent<ParticleSystem>();
 		return drag;
 	}
 
@@ -72,7 +55,7 @@ public class Level3Tests : GameTest
 
 	static SpriteTouch Touchable(string name, float x, float y)
 	{
-		GameObject go = Go(name, null, x, y);
+		GameObject go = LevelScene.Go(name, null, x, y);
 		go.AddComponent<Armature>();
 		SpriteTouch touch = go.AddComponent<SpriteTouch>();
 		touch.touchEnable = false;
@@ -114,31 +97,31 @@ public class Level3Tests : GameTest
 			v.finishStory = sc.Story<LevelFinishStory>("FinishStory", finishCsv, "62_1", "62_2");
 			v.finishStory.gameObject.SetActive(false);
 
-			Transform baseArm = Go("baseArm", null, 0, 0).transform;
+			Transform baseArm = LevelScene.Go("baseArm", null, 0, 0).transform;
 			v.baseArm = baseArm;
-			Transform slots = Go("slots", baseArm, 0, 0).transform;
+			Transform slots = LevelScene.Go("slots", baseArm, 0, 0).transform;
 			gold3 = NewSlot("goldwater3", slots, -1, 0, 0);
 			silver3 = NewSlot("silverwater3", slots, 1, 0, 0);
 			gold2 = NewSlot("goldwater2", slots, 0, 0, 1);
 			NewSlot("silverwater2", slots, 0, 0, 1);
 			latch1 = NewSlot("latch1", slots, 0, 0, 1);
 			NewSlot("latch12", slots, 0, 0, 1);
-			drop1 = Target("Drop", gold3.transform, 0, 0);
-			drop2 = Target("Drop", silver3.transform, 0, 0);
+			drop1 = LevelScene.Target("Drop", gold3.transform, 0, 0);
+			drop2 = LevelScene.Target("Drop", silver3.transform, 0, 0);
 			dropper1 = v.DragTool1 = Dropper("DragTool1", 3, drop1, v.OnDragToolHover1, out clip1);
 			dropper2 = v.DragTool2 = Dropper("DragTool2", -3, drop2, v.OnDragToolHover2, out clip2);
-			v.dragToolPos = Go("dragToolPos", null, -1, 1.5f).transform;
-			v.dragToolPos2 = Go("dragToolPos2", null, 1, 1.5f).transform;
+			v.dragToolPos = LevelScene.Go("dragToolPos", null, -1, 1.5f).transform;
+			v.dragToolPos2 = LevelScene.Go("dragToolPos2", null, 1, 1.5f).transform;
 
 			v.fanTouch = Touchable("fanArm", 0, 4);
 			v.fanArm = v.fanTouch.GetComponent<Armature>();
 			v.ringTouch = Touchable("ringArm", 0, -1);
 			v.ringArm = v.ringTouch.GetComponent<Armature>();
-			v.ringBase = Go("ringBase", null, -12, 0).transform;
+			v.ringBase = LevelScene.Go("ringBase", null, -12, 0).transform;
 			bigGem = v.BigGemSlot = NewSlot("BigGem", null, 0, 1, 1, 3);
 			smallGem = v.SmallGemSlot = NewSlot("SmallGem", null, 0, -1, 1, 3);
 			dust = NewSlot("dust", null, 0, -2, 1);
-			v.Diamond = Go("Diamond", null, 0, 0).AddComponent<SpriteRenderer>();
+			v.Diamond = LevelScene.Go("Diamond", null, 0, 0).AddComponent<SpriteRenderer>();
 			v.Diamond.gameObject.SetActive(false);
 			v.flish = Particle("flish");
 			v.heart = Particle("heart");
@@ -155,12 +138,12 @@ public class Level3Tests : GameTest
 
 			sc.tools["BaseTool"].transform.localPosition = new Vector3(-4, -4, 0);
 			sc.tools["BaseTool"].onClick.AddListener(v.OnTool1BaseClick);
-			Wire("FanTool", 1, fanTarget = Target("FanTarget", null, -3, 0), v.OnTool2FanHover);
-			sanderTarget = Target("SanderTarget", dust.transform, 0, 0);
+			Wire("FanTool", 1, fanTarget = LevelScene.Target("FanTarget", null, -3, 0), v.OnTool2FanHover);
+			sanderTarget = LevelScene.Target("SanderTarget", dust.transform, 0, 0);
 			((BoxCollider2D)sanderTarget).size = new Vector2(5, 5);
 			Wire("SanderTool", 2, sanderTarget, v.OnTool3SanderHover);
-			Wire("Gem1Tool", 3, gem1Target = Target("Gem1Target", null, -3, 2), v.OnTool4Gem1Hover);
-			Wire("Gem2Tool", 4, gem2Target = Target("Gem2Target", null, 3, 2), v.OnTool5Gem2Hover);
+			Wire("Gem1Tool", 3, gem1Target = LevelScene.Target("Gem1Target", null, -3, 2), v.OnTool4Gem1Hover);
+			Wire("Gem2Tool", 4, gem2Target = LevelScene.Target("Gem2Target", null, 3, 2), v.OnTool5Gem2Hover);
 			bars = new Transform[] { Bar("GemBar1", v.OnChangeGem1, v.OnGem1Confirmed), Bar("GemBar2", v.OnChangeGem2, v.OnGem2Confirmed) };
 			sc.canvas.GetComponent<Level3.GameUIController>().secondBars = bars;
 		});

@@ -17,26 +17,9 @@ public class Level5Tests : GameTest
 	Level5.GameViewController v;
 	Collider2D gateTarget, styleTarget;
 
-	static GameObject Go(string name, Transform parent, float x, float y, bool ui = false)
-	{
-		GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-		if (parent != null)
-			go.transform.SetParent(parent, false);
-		go.transform.localPosition = new Vector3(x, y, 0);
-		return go;
-	}
-
-	// A target with the "Arrow" the level hides.
-	static BoxCollider2D Target(string name, Transform parent, float x, float y)
-	{
-		GameObject go = Go(name, parent, x, y);
-		Go("Arrow", go.transform, 0, 0);
-		return go.AddComponent<BoxCollider2D>();
-	}
-
 	static CollisionTriggerTool Tool(string name, Transform parent, float x, float y, Collider2D target, UnityAction<CollisionTriggerTool> hover)
 	{
-		GameObject go = Go(name, parent, x, y, true);
+		GameObject go = LevelScene.Go(name, parent, x, y, true);
 		go.AddComponent<Image>();
 		go.AddComponent<UGUIDrag>();
 		CollisionTriggerTool tool = go.AddComponent<CollisionTriggerTool>();
@@ -47,9 +30,9 @@ public class Level5Tests : GameTest
 
 	static Slot NewSlot(string name, Transform parent, int displays, float alpha = 1)
 	{
-		Slot slot = Go(name, parent, 0, 0).AddComponent<Slot>();
+		Slot slot = LevelScene.Go(name, parent, 0, 0).AddComponent<Slot>();
 		for (int i = 0; i < displays; i++)
-			Go(name + i, slot.transform, 0, 0).AddComponent<SpriteRenderer>();
+			LevelScene.Go(name + i, slot.transform, 0, 0).AddComponent<SpriteRenderer>();
 		slot.displayIndex = displays > 0 ? 0 : -1;
 		slot.color = new Color(1, 1, 1, alpha);
 		return slot;
@@ -57,18 +40,18 @@ public class Level5Tests : GameTest
 
 	static ParticleSystem Particle(string name, Transform parent)
 	{
-		return Go(name, parent, 0, 0).AddComponent<ParticleSystem>();
+		return LevelScene.Go(name, parent, 0, 0).AddComponent<ParticleSystem>();
 	}
 
 	// A second bar: its items first (their index is the choice), then its "Confirm".
 	static Transform Bar(string name, Transform canvas, int items, Action<GameObject> pick, Action confirm)
 	{
-		Transform bar = Go(name, canvas, 0, -6, true).transform;
+		Transform bar = LevelScene.Go(name, canvas, 0, -6, true).transform;
 		for (int i = 0; i < items; i++) {
-			GameObject item = Go(name + i, bar, i, 0, true);
+			GameObject item = LevelScene.Go(name + i, bar, i, 0, true);
 			item.AddComponent<Button>().onClick.AddListener(() => pick(item));
 		}
-		Go("Confirm", bar, 5, 0, true).AddComponent<Button>().onClick.AddListener(() => confirm());
+		LevelScene.Go("Confirm", bar, 5, 0, true).AddComponent<Button>().onClick.AddListener(() => confirm());
 		return bar;
 	}
 
@@ -77,10 +60,10 @@ public class Level5Tests : GameTest
 		Host.RegisterPrefab(name, () => {
 			GameObject root = new GameObject(name, typeof(RectTransform));
 			T p = root.AddComponent<T>();
-			p.handUITip = Go("Hand", root.transform, 0, 0, true).transform;
+			p.handUITip = LevelScene.Go("Hand", root.transform, 0, 0, true).transform;
 			p.handUITip.gameObject.SetActive(false);
 			p.doneParticle = Particle(name + "Done", root.transform);
-			Go("Close", root.transform, 6, 4, true).AddComponent<Button>().onClick.AddListener(p.Close);
+			LevelScene.Go("Close", root.transform, 6, 4, true).AddComponent<Button>().onClick.AddListener(p.Close);
 			fill(p, root.transform);
 			return root;
 		});
@@ -88,7 +71,7 @@ public class Level5Tests : GameTest
 
 	static Text Label(string name, Transform parent)
 	{
-		return Go(name, parent, 0, 0, true).AddComponent<Text>();
+		return LevelScene.Go(name, parent, 0, 0, true).AddComponent<Text>();
 	}
 
 	// The Level5 scene and its three popups as the inspector would wire them; the map stands at level 5.
@@ -98,29 +81,29 @@ public class Level5Tests : GameTest
 		UnlockManager.instance.SetMapLevel(5);
 		Host.RegisterPrefab("PresentPopup", () => LevelScene.UI("PresentPopup", null).AddComponent<PresentPopupController>().gameObject);
 		Popup<JigsawSecondPopController>("GatePopup", (p, t) => {
-			p.topPartsPoints = Go("Top", t, 0, 0).transform;
-			p.topParts = Go("Parts", t, 0, 0).transform;
-			p.bottomPartsPoints = Go("Bottom", t, 0, 0).transform;
-			p.maskLightContainer = Go("Lights", t, 0, 0).transform;
+			p.topPartsPoints = LevelScene.Go("Top", t, 0, 0).transform;
+			p.topParts = LevelScene.Go("Parts", t, 0, 0).transform;
+			p.bottomPartsPoints = LevelScene.Go("Bottom", t, 0, 0).transform;
+			p.maskLightContainer = LevelScene.Go("Lights", t, 0, 0).transform;
 			for (int i = 0; i < 2; i++) {
 				string n = "P" + i;
-				Collider2D top = Go(n, p.topPartsPoints, 2 * i - 1, 2).AddComponent<BoxCollider2D>();
-				Go(n, p.bottomPartsPoints, 2 * i - 1, -2);
-				Go(n, p.maskLightContainer, 2 * i - 1, 2, true).AddComponent<Image>().color = new Color(1, 1, 1, 0);
+				Collider2D top = LevelScene.Go(n, p.topPartsPoints, 2 * i - 1, 2).AddComponent<BoxCollider2D>();
+				LevelScene.Go(n, p.bottomPartsPoints, 2 * i - 1, -2);
+				LevelScene.Go(n, p.maskLightContainer, 2 * i - 1, 2, true).AddComponent<Image>().color = new Color(1, 1, 1, 0);
 				Particle("Glow", Tool(n, p.topParts, 0, 0, top, p.OnPartHover).transform);
 			}
-			p.GateArm = Go("Gate", t, 0, 4).AddComponent<Bone2D.Armature>();
+			p.GateArm = LevelScene.Go("Gate", t, 0, 4).AddComponent<Bone2D.Armature>();
 			Slot ribbon = NewSlot("Ribbon", p.GateArm.transform, 2, 0);
-			p.RibbonTool = Tool("RibbonTool", t, 0, -4, Target("Knot", ribbon.transform.GetChild(0), 0, 0), p.OnRibbonHover);
+			p.RibbonTool = Tool("RibbonTool", t, 0, -4, LevelScene.Target("Knot", ribbon.transform.GetChild(0), 0, 0), p.OnRibbonHover);
 			p.RibbonTool.transform.localScale = Vector3.zero;
 			p.currentText = Label("Current", t);
 			p.totalText = Label("Total", t);
-			p.doneImage = Go("DoneImage", t, 0, 0, true).AddComponent<Image>();
+			p.doneImage = LevelScene.Go("DoneImage", t, 0, 0, true).AddComponent<Image>();
 		});
 		Popup<FlowerPopup>("FlowerPopup", (p, t) => {
-			p.Basket = Go("Basket", t, 0, 3).transform;
+			p.Basket = LevelScene.Go("Basket", t, 0, 3).transform;
 			for (int i = 0; i < 5; i++) {
-				BoxCollider2D vase = Target("Vase" + i, t, 2 * i - 4, 1);
+				BoxCollider2D vase = LevelScene.Target("Vase" + i, t, 2 * i - 4, 1);
 				vase.gameObject.AddComponent<Image>().color = new Color(1, 1, 1, 0);
 				CollisionTriggerTool flower = Tool("Flower" + i, t, 2 * i - 4, -2, vase, p.OnFlowerHover);
 				if (i == 0)
@@ -128,12 +111,12 @@ public class Level5Tests : GameTest
 			}
 		});
 		Popup<FoodPopup>("FoodPopup", (p, t) => {
-			p.container = Go("container", t, 0, 0).transform;
-			Transform content = Go("Content", p.container, 0, 0).transform;
-			Go("Appay (1)", content, -2, 2);
-			Go("cake_cream", Go("cake_cream", Go("slots", Go("cake", content, 0, 0).transform, 0, 0).transform, 0, 0).transform, 0, 0);
-			p.painter = Go("Painter", content, 0, 0).AddComponent<RenderTexturePainter>();
-			GameObject brush = Go("Brush", content, -3, -3, true);
+			p.container = LevelScene.Go("container", t, 0, 0).transform;
+			Transform content = LevelScene.Go("Content", p.container, 0, 0).transform;
+			LevelScene.Go("Appay (1)", content, -2, 2);
+			LevelScene.Go("cake_cream", LevelScene.Go("cake_cream", LevelScene.Go("slots", LevelScene.Go("cake", content, 0, 0).transform, 0, 0).transform, 0, 0).transform, 0, 0);
+			p.painter = LevelScene.Go("Painter", content, 0, 0).AddComponent<RenderTexturePainter>();
+			GameObject brush = LevelScene.Go("Brush", content, -3, -3, true);
 			brush.AddComponent<UGUIDrag>();
 			p.brushTool = brush.AddComponent<ScribbleCleanTool>();
 			p.brushTool.painter = p.painter;
@@ -158,15 +141,15 @@ public class Level5Tests : GameTest
 			SkeletonData data = new SkeletonData();
 			foreach (string c in new string[] { "82", "84", "86" })
 				data.animations.Add(new Spine.Animation(c, 1f));
-			Go("Couple", v.finishStory.transform, 0, 0).AddComponent<SkeletonAnimation>().Initialize(data);
+			LevelScene.Go("Couple", v.finishStory.transform, 0, 0).AddComponent<SkeletonAnimation>().Initialize(data);
 
 			CollisionTriggerTool gate = sc.tools["GateTool"], style = sc.tools["StyleTool"];
 			sc.tools["CarpetTool"].onClick.AddListener(v.OnTool1CarpetClick);
 			gate.onClick.AddListener(v.OnTool2GateClick);
-			gateTarget = Target("GateTarget", v.container, -3, 2);
+			gateTarget = LevelScene.Target("GateTarget", v.container, -3, 2);
 			gate.colliders = new Collider2D[] { gateTarget };
 			gate.onHover.AddListener(v.OnTool2GateHover);
-			styleTarget = Target("StyleTarget", v.container, 0, 2);
+			styleTarget = LevelScene.Target("StyleTarget", v.container, 0, 2);
 			style.colliders = new Collider2D[] { styleTarget };
 			style.onHover.AddListener(v.OnTool3StyleHover);
 			style.GetComponent<UIToolCompleteCheck>().clickTool = false;
@@ -174,9 +157,9 @@ public class Level5Tests : GameTest
 			sc.tools["CakeTool"].onClick.AddListener(v.OnTool5CakeClick);
 
 			v.carpetSlot = NewSlot("Carpet", v.container, 3);
-			v.Mask = Go("Mask", v.container, 0, -4).transform;
-			Go("DragParticle", v.Mask, 0, 0);
-			v.gateArm = Go("Gate", v.container, -3, 3).AddComponent<Bone2D.Armature>();
+			v.Mask = LevelScene.Go("Mask", v.container, 0, -4).transform;
+			LevelScene.Go("DragParticle", v.Mask, 0, 0);
+			v.gateArm = LevelScene.Go("Gate", v.container, -3, 3).AddComponent<Bone2D.Armature>();
 			NewSlot("GateSlot", v.gateArm.transform, 1, 0);
 			v.styleSlots = new Slot[] { NewSlot("Hair", v.container, 2), NewSlot("Veil", v.container, 2) };
 			v.FlowerParticle = Particle("FlowerParticle", v.container);

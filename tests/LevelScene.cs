@@ -58,6 +58,24 @@ public class LevelScene
 		return s;
 	}
 
+	// An object at (x, y) under parent; a UI object when ui.
+	public static GameObject Go(string name, Transform parent, float x, float y, bool ui = false)
+	{
+		GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+		if (parent != null)
+			go.transform.SetParent(parent, false);
+		go.transform.localPosition = new Vector3(x, y, 0);
+		return go;
+	}
+
+	// A tool's target: a box collider with the "Arrow" the levels hide.
+	public static BoxCollider2D Target(string name, Transform parent, float x, float y)
+	{
+		GameObject go = Go(name, parent, x, y);
+		Go("Arrow", go.transform, 0, 0);
+		return go.AddComponent<BoxCollider2D>();
+	}
+
 	public static GameObject UI(string name, Transform parent)
 	{
 		GameObject go = new GameObject(name, typeof(RectTransform));
