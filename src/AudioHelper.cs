@@ -23,11 +23,6 @@ public class AudioHelper : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// The subtitle bar; when not given, the scene's active BottomText is used.
-	/// </summary>
-	public BottomText bottomText;
-
 	AudioSource m_voice;
 	Coroutine m_routine;
 
@@ -80,15 +75,9 @@ public class AudioHelper : MonoBehaviour
 	{
 		StopVoice ();
 		AudioClip clip = Play (path, 1f);
+		FindObjectOfType<BottomText> ().ShowText (text, !dir);
 
-		BottomText bar = bottomText != null ? bottomText : FindObjectOfType<BottomText> ();
-		if (bar != null) {
-			bar.ShowText (text, !dir);
-		} else {
-			Debug.LogWarning ("AudioHelper: no BottomText for " + text);
-		}
-
-		float length = clip != null ? clip.length : 0f;
+		float length = clip.length;
 		m_routine = StartCoroutine (CallAfter (length, onEnd));
 		return length;
 	}
@@ -97,17 +86,12 @@ public class AudioHelper : MonoBehaviour
 	{
 		yield return new WaitForSeconds (time);
 		m_routine = null;
-		if (callBack != null)
-			callBack ();
+		callBack ();
 	}
 
 	AudioClip Play (string path, float volume)
 	{
 		AudioClip clip = Resources.Load (path) as AudioClip;
-		if (clip == null) {
-			Debug.LogWarning ("AudioHelper: no clip at " + path);
-			return null;
-		}
 		voice.clip = clip;
 		voice.volume = volume;
 		voice.Play ();

@@ -12,7 +12,6 @@ public class AudioManager : MonoBehaviour
 
 	public static AudioManager Instance {
 		get {
-			// A destroyed instance compares equal to null, so a new one is made after it.
 			if (m_instance == null) {
 				GameObject go = new GameObject ("AudioManager");
 				DontDestroyOnLoad (go);
@@ -50,16 +49,13 @@ public class AudioManager : MonoBehaviour
 		set {
 			m_bgMusicVolume = value;
 			foreach (Music m in m_musics) {
-				if (m.source != null)
-					m.source.volume = m.volume * m_bgMusicVolume;
+				m.source.volume = m.volume * m_bgMusicVolume;
 			}
 		}
 	}
 
 	public void PlaySoundEffect (string path, float volume = 1f, float delay = 0f)
 	{
-		if (string.IsNullOrEmpty (path))
-			return;
 		Prune ();
 		SoundEffect effect = new SoundEffect ();
 		effect.path = path;
@@ -81,14 +77,8 @@ public class AudioManager : MonoBehaviour
 
 	void Play (SoundEffect effect)
 	{
-		AudioClip clip = Resources.Load (effect.path) as AudioClip;
-		if (clip == null) {
-			Debug.LogWarning ("AudioManager: no clip at " + effect.path);
-			m_effects.Remove (effect);
-			return;
-		}
 		effect.source = FreeEffectSource ();
-		effect.source.clip = clip;
+		effect.source.clip = Resources.Load (effect.path) as AudioClip;
 		effect.source.volume = effect.volume;
 		effect.source.loop = false;
 		effect.source.Play ();
@@ -113,8 +103,6 @@ public class AudioManager : MonoBehaviour
 
 	public void PlayMusic (string path, float volume = 1f, bool loop = true, bool _destroyOtherMusics = true)
 	{
-		if (string.IsNullOrEmpty (path))
-			return;
 		if (_destroyOtherMusics) {
 			for (int i = m_musics.Count - 1; i >= 0; i--) {
 				if (m_musics [i].path != path)
@@ -123,7 +111,7 @@ public class AudioManager : MonoBehaviour
 		}
 
 		Music music = m_musics.Find (m => m.path == path);
-		if (music != null && music.source != null && music.source.isPlaying) {
+		if (music != null && music.source.isPlaying) {
 			// Already playing: keeps on without restarting.
 			music.volume = volume;
 			music.source.volume = volume * m_bgMusicVolume;
@@ -131,22 +119,15 @@ public class AudioManager : MonoBehaviour
 			return;
 		}
 
-		AudioClip clip = Resources.Load (path) as AudioClip;
-		if (clip == null) {
-			Debug.LogWarning ("AudioManager: no clip at " + path);
-			return;
-		}
 		if (music == null) {
 			music = new Music ();
 			music.path = path;
-			m_musics.Add (music);
-		}
-		if (music.source == null) {
 			music.source = gameObject.AddComponent<AudioSource> ();
 			music.source.playOnAwake = false;
+			m_musics.Add (music);
 		}
 		music.volume = volume;
-		music.source.clip = clip;
+		music.source.clip = Resources.Load (path) as AudioClip;
 		music.source.loop = loop;
 		music.source.volume = volume * m_bgMusicVolume;
 		music.source.Play ();
@@ -162,11 +143,9 @@ public class AudioManager : MonoBehaviour
 
 	void StopMusic (Music music)
 	{
-		if (music.source != null) {
-			if (music.source.isPlaying)
-				music.source.Stop ();
-			Destroy (music.source);
-		}
+		if (music.source.isPlaying)
+			music.source.Stop ();
+		Destroy (music.source);
 		m_musics.Remove (music);
 	}
 
@@ -175,7 +154,7 @@ public class AudioManager : MonoBehaviour
 	{
 		for (int i = m_effects.Count - 1; i >= 0; i--) {
 			SoundEffect effect = m_effects [i];
-			if (effect.pending == null && (effect.source == null || !effect.source.isPlaying))
+			if (effect.pending == null && !effect.source.isPlaying)
 				m_effects.RemoveAt (i);
 		}
 	}
@@ -183,7 +162,7 @@ public class AudioManager : MonoBehaviour
 	AudioSource FreeEffectSource ()
 	{
 		foreach (AudioSource source in m_effectSources) {
-			if (source != null && !source.isPlaying && !m_effects.Exists (e => e.source == source))
+			if (!source.isPlaying && !m_effects.Exists (e => e.source == source))
 				return source;
 		}
 		AudioSource added = gameObject.AddComponent<AudioSource> ();

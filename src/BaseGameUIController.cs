@@ -22,14 +22,12 @@ public class BaseGameUIController : MonoBehaviour
 
 	protected virtual void Awake ()
 	{
-		SetActive (toolBar, false);
-		SetActive (bookBtn, false);
-		SetActive (handClickTip, false);
-		SetActive (handTip, false);
+		toolBar.gameObject.SetActive (false);
+		bookBtn.gameObject.SetActive (false);
+		handClickTip.gameObject.SetActive (false);
+		handTip.gameObject.SetActive (false);
 		for (int i = 0; i < secondBars.Length; i++) {
 			Transform bar = secondBars [i];
-			if (bar == null)
-				continue;
 			bar.gameObject.SetActive (false);
 			foreach (Button button in bar.GetComponentsInChildren<Button> (true)) {
 				if (button.name == "Confirm")
@@ -38,22 +36,16 @@ public class BaseGameUIController : MonoBehaviour
 		}
 	}
 
-	static void SetActive (Transform t, bool active)
-	{
-		if (t != null)
-			t.gameObject.SetActive (active);
-	}
-
 	public IEnumerator ShowUI (float delay)
 	{
 		yield return new WaitForSeconds (delay);
-		SetActive (toolBar, true);
-		SetActive (bookBtn, true);
+		toolBar.gameObject.SetActive (true);
+		bookBtn.gameObject.SetActive (true);
 	}
 
 	public void HideFirstBar ()
 	{
-		SetActive (toolBar, false);
+		toolBar.gameObject.SetActive (false);
 	}
 
 	/// <summary>
@@ -61,41 +53,23 @@ public class BaseGameUIController : MonoBehaviour
 	/// </summary>
 	public void ShowSecondBar (int index)
 	{
-		if (index < 0 || index >= secondBars.Length) {
-			Debug.LogError ("BaseGameUIController: no second bar " + index);
-			return;
-		}
-		SetActive (secondBars [index], true);
+		secondBars [index].gameObject.SetActive (true);
 	}
 
 	public void HideBookBtn (Action cb = null, float delay = 0)
 	{
-		if (delay > 0f) {
-			StartCoroutine (HideBookBtnLater (cb, delay));
-			return;
-		}
-		SetActive (bookBtn, false);
-		if (cb != null)
-			cb ();
-	}
-
-	IEnumerator HideBookBtnLater (Action cb, float delay)
-	{
-		yield return new WaitForSeconds (delay);
-		HideBookBtn (cb, 0);
+		bookBtn.gameObject.SetActive (false);
 	}
 
 	public void ShowHandClickTip (Vector3 worldPos)
 	{
-		if (handClickTip == null)
-			return;
 		handClickTip.position = worldPos;
 		handClickTip.gameObject.SetActive (true);
 	}
 
 	public void HideHandClickTip ()
 	{
-		SetActive (handClickTip, false);
+		handClickTip.gameObject.SetActive (false);
 	}
 
 	/// <summary>
@@ -103,8 +77,6 @@ public class BaseGameUIController : MonoBehaviour
 	/// </summary>
 	public void ShowHandTip (Vector3 from, Vector3 to, float delay = 0)
 	{
-		if (handTip == null)
-			return;
 		handTip.DOKill ();
 		handTip.position = from;
 		handTip.gameObject.SetActive (true);
@@ -113,8 +85,6 @@ public class BaseGameUIController : MonoBehaviour
 
 	public void HideHandTip ()
 	{
-		if (handTip == null)
-			return;
 		handTip.DOKill ();
 		handTip.gameObject.SetActive (false);
 	}

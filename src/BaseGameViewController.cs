@@ -14,9 +14,6 @@ public class BaseGameViewController : BasePageManager
 {
 	public event Action OnPreloaded;
 
-	/// <summary>
-	/// The level's UI controller; the one on "Canvas" when not set.
-	/// </summary>
 	public BaseGameUIController baseUIController;
 	/// <summary>
 	/// Root of the level's play objects.
@@ -49,14 +46,7 @@ public class BaseGameViewController : BasePageManager
 
 	void FillTools ()
 	{
-		if (baseUIController == null) {
-			GameObject canvas = GameObject.Find ("Canvas");
-			if (canvas != null)
-				baseUIController = canvas.GetComponent<BaseGameUIController> ();
-		}
 		allToolsDic.Clear ();
-		if (baseUIController == null || baseUIController.toolBar == null)
-			return;
 		foreach (Transform tool in baseUIController.toolBar)
 			allToolsDic [tool.name] = tool.gameObject;
 	}
@@ -79,20 +69,14 @@ public class BaseGameViewController : BasePageManager
 		m_doneTools.Add (toolName);
 		GameObject tool;
 		if (allToolsDic.TryGetValue (toolName, out tool) && tool != null) {
-			Transform mark = tool.transform.Find ("Done");
-			if (mark != null)
-				mark.gameObject.SetActive (true);
-			UIToolCompleteCheck check = tool.GetComponent<UIToolCompleteCheck> ();
-			if (check != null)
-				check.SetTouchEnable (touchEnable);
-		} else {
-			Debug.LogWarning ("SetToolDone: no tool " + toolName + " in the tool bar");
+			tool.transform.Find ("Done").gameObject.SetActive (true);
+			tool.GetComponent<UIToolCompleteCheck> ().SetTouchEnable (touchEnable);
 		}
 
 		GamePageManager page = GamePageManager.gamePageInstance;
-		if (showEffect && page != null && page.quanpingParticle != null)
+		if (showEffect)
 			page.quanpingParticle.Play ();
-		if (playSound && page != null)
+		if (playSound)
 			page.PlayRandomSound ();
 
 		if (m_allToolsDone || allToolsDic.Count == 0)
@@ -111,15 +95,13 @@ public class BaseGameViewController : BasePageManager
 
 	protected virtual void OnGameDone ()
 	{
-		if (GamePageManager.gamePageInstance != null)
-			GamePageManager.gamePageInstance.SetLevelComplete ();
+		GamePageManager.gamePageInstance.SetLevelComplete ();
 	}
 
 	protected IEnumerator DelayCallBack (float delay, Action callBack)
 	{
 		yield return new WaitForSeconds (delay);
-		if (callBack != null)
-			callBack ();
+		callBack ();
 	}
 
 	/// <summary>
@@ -140,7 +122,7 @@ public class BaseGameViewController : BasePageManager
 	/// </summary>
 	protected void Shake (Transform target, Action callBack = null)
 	{
-		if (target == null || target == currentShakeTarget)
+		if (target == currentShakeTarget)
 			return;
 		currentShakeTarget = target;
 		Sequence sequence = BasePopUp.Squash (target, 0.15f, 1f);
@@ -155,8 +137,6 @@ public class BaseGameViewController : BasePageManager
 	/// </summary>
 	protected void ShowToolTip (CollisionTriggerTool tool)
 	{
-		if (tool == null || baseUIController == null || tool.colliders == null)
-			return;
 		foreach (Collider2D target in tool.colliders) {
 			if (target != null) {
 				baseUIController.ShowHandTip (tool.transform.position, target.transform.position);
@@ -170,11 +150,7 @@ public class BaseGameViewController : BasePageManager
 	/// </summary>
 	protected void EnableSpriteTouch (SpriteTouch touch, bool enable)
 	{
-		if (touch == null)
-			return;
 		touch.touchEnable = enable;
-		if (baseUIController == null)
-			return;
 		if (enable)
 			baseUIController.ShowHandClickTip (touch.transform.position);
 		else

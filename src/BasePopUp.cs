@@ -37,13 +37,7 @@ public class BasePopUp : MonoBehaviour
 	/// </summary>
 	public static T Show<T> (string prefabName, Transform from = null) where T : BasePopUp
 	{
-		T prefab = Resources.Load<T> (prefabName);
-		if (prefab == null) {
-			Debug.LogError ("BasePopUp: no popup prefab " + prefabName);
-			return null;
-		}
-		GameObject canvas = GameObject.FindWithTag ("Canvas");
-		T popup = canvas != null ? Instantiate (prefab, canvas.transform) : Instantiate (prefab);
+		T popup = Instantiate (Resources.Load<T> (prefabName), GameObject.FindWithTag ("Canvas").transform);
 		popup.name = prefabName;
 		popup.transform.SetAsLastSibling ();
 		if (from != null) {
@@ -133,7 +127,7 @@ public class BasePopUp : MonoBehaviour
 	/// </summary>
 	protected void ShowToolTip (CollisionTriggerTool tool)
 	{
-		if (tool == null || tool.colliders == null || tool.colliders.Length == 0 || tool.colliders [0] == null)
+		if (tool.colliders.Length == 0)
 			return;
 		ShowHandTip (tool.transform.position, tool.colliders [0].transform.position);
 	}
@@ -174,8 +168,7 @@ public class BasePopUp : MonoBehaviour
 	protected IEnumerator DelayCallFunc (float delay, Action callBack)
 	{
 		yield return new WaitForSeconds (delay);
-		if (callBack != null)
-			callBack ();
+		callBack ();
 	}
 
 	/// <summary>
@@ -185,9 +178,7 @@ public class BasePopUp : MonoBehaviour
 	/// </summary>
 	protected void Shake (Transform target, Action callBack, float changeScale = 0.15f, float during = 1f)
 	{
-		if (target == null)
-			return;
-		if (currentShakeTarget != null && currentShakeTarget == target)
+		if (currentShakeTarget == target)
 			return;
 		currentShakeTarget = target;
 
@@ -196,8 +187,7 @@ public class BasePopUp : MonoBehaviour
 		sequence.OnComplete (() => {
 			if (currentShakeTarget == target)
 				currentShakeTarget = null;
-			if (callBack != null)
-				callBack ();
+			callBack ();
 		});
 	}
 
@@ -224,7 +214,6 @@ public class BasePopUp : MonoBehaviour
 	/// </summary>
 	protected void ClearToolProgress (CollisionTriggerTool tool)
 	{
-		if (tool != null)
-			tool.progress = 0f;
+		tool.progress = 0f;
 	}
 }

@@ -18,59 +18,44 @@ public class BottomText : MonoBehaviour
 
 	void Awake ()
 	{
-		if (nextButton != null)
-			nextButton.onClick.AddListener (OnNext);
+		nextButton.onClick.AddListener (OnNext);
 		// The portrait's distance from the middle; a left speaker has it on the negative side.
-		if (headIcon != null)
-			m_iconX = Mathf.Abs (headIcon.transform.localPosition.x);
+		m_iconX = Mathf.Abs (headIcon.transform.localPosition.x);
 		HideText ();
 	}
 
-	/// <summary>
-	/// Shows a line, with the portrait on the left or on the right.
-	/// </summary>
 	public void ShowText (string content, bool left)
 	{
-		if (text != null) {
-			text.text = content;
-			text.gameObject.SetActive (true);
-		}
-		if (headIcon != null) {
-			Vector3 position = headIcon.transform.localPosition;
-			position.x = left ? -m_iconX : m_iconX;
-			headIcon.transform.localPosition = position;
-			headIcon.gameObject.SetActive (headIcon.sprite != null);
-		}
+		text.text = content;
+		text.gameObject.SetActive (true);
+		Vector3 position = headIcon.transform.localPosition;
+		position.x = left ? -m_iconX : m_iconX;
+		headIcon.transform.localPosition = position;
+		headIcon.gameObject.SetActive (headIcon.sprite != null);
 		HideNext ();
 	}
 
 	public void HideText ()
 	{
-		if (text != null) {
-			text.text = string.Empty;
-			text.gameObject.SetActive (false);
-		}
-		if (headIcon != null)
-			headIcon.gameObject.SetActive (false);
+		text.text = string.Empty;
+		text.gameObject.SetActive (false);
+		headIcon.gameObject.SetActive (false);
 		HideNext ();
 	}
 
 	public void ShowNext ()
 	{
-		if (nextButton != null)
-			nextButton.gameObject.SetActive (true);
+		nextButton.gameObject.SetActive (true);
 	}
 
 	public void HideNext ()
 	{
-		if (nextButton != null)
-			nextButton.gameObject.SetActive (false);
+		nextButton.gameObject.SetActive (false);
 	}
 
 	void OnNext ()
 	{
 		HideNext ();
-		if (OnNextClick != null)
-			OnNextClick ();
+		OnNextClick ();
 	}
 }

@@ -57,11 +57,6 @@ public class CollisionTriggerTool : MonoBehaviour
 			drager = GetComponent<UGUIDrag> ();
 		if (drager == null || drager == m_hooked)
 			return;
-		if (m_hooked != null) {
-			m_hooked.DragBegan -= OnDragBegan;
-			m_hooked.Dragged -= OnDragged;
-			m_hooked.DragEnded -= OnDragEnded;
-		}
 		m_hooked = drager;
 		drager.DragBegan += OnDragBegan;
 		drager.Dragged += OnDragged;
@@ -89,14 +84,11 @@ public class CollisionTriggerTool : MonoBehaviour
 	void OnDragEnded ()
 	{
 		CheckTargets ();
-		if (this != null)
-			SetTipsActive (false);
+		SetTipsActive (false);
 	}
 
 	void SetTipsActive (bool active)
 	{
-		if (draggingTips == null)
-			return;
 		foreach (Transform tip in draggingTips) {
 			if (tip != null)
 				tip.gameObject.SetActive (active);
@@ -105,8 +97,6 @@ public class CollisionTriggerTool : MonoBehaviour
 
 	void CheckTargets ()
 	{
-		if (this == null || colliders == null)
-			return;
 		Collider2D found = null;
 		Vector2 point = transform.position;
 		foreach (Collider2D c in colliders) {
@@ -154,18 +144,15 @@ public class CollisionTriggerTool : MonoBehaviour
 			if (arrow != null) {
 				if (hideArrow)
 					arrow.gameObject.SetActive (false);
-				if (draggingTips != null) {
-					List<Transform> tips = new List<Transform> (draggingTips);
-					tips.Remove (arrow);
-					draggingTips = tips.ToArray ();
-				}
+				List<Transform> tips = new List<Transform> (draggingTips);
+				tips.Remove (arrow);
+				draggingTips = tips.ToArray ();
 			}
 			if (m_inside == target)
 				m_inside = null;
 			currentCollider = null;
 		}
-		if (onDone != null)
-			onDone ();
+		onDone ();
 	}
 
 	/// <summary>
@@ -173,18 +160,14 @@ public class CollisionTriggerTool : MonoBehaviour
 	/// </summary>
 	public void AddCollider (Collider2D target, GameObject arrow)
 	{
-		if (target == null)
-			return;
-		List<Collider2D> list = new List<Collider2D> (colliders != null ? colliders : new Collider2D[0]);
+		List<Collider2D> list = new List<Collider2D> (colliders);
 		if (!list.Contains (target))
 			list.Add (target);
 		colliders = list.ToArray ();
-		if (arrow != null) {
-			List<Transform> tips = new List<Transform> (draggingTips != null ? draggingTips : new Transform[0]);
-			if (!tips.Contains (arrow.transform))
-				tips.Add (arrow.transform);
-			draggingTips = tips.ToArray ();
-			arrow.SetActive (true);
-		}
+		List<Transform> tips = new List<Transform> (draggingTips);
+		if (!tips.Contains (arrow.transform))
+			tips.Add (arrow.transform);
+		draggingTips = tips.ToArray ();
+		arrow.SetActive (true);
 	}
 }

@@ -15,7 +15,6 @@ public class CommonToolLogicManager : MonoBehaviour
 
 	public static CommonToolLogicManager Instance {
 		get {
-			// A destroyed instance compares equal to null, so a new one is made after it.
 			if (m_instance == null) {
 				GameObject go = new GameObject ("CommonToolLogicManager");
 				DontDestroyOnLoad (go);
@@ -42,8 +41,6 @@ public class CommonToolLogicManager : MonoBehaviour
 	/// </summary>
 	public void HandleMoveToTarget (CollisionTriggerTool tool, Action onDone, float duration = 0.2f, Vector3 offset = default(Vector3))
 	{
-		if (tool == null)
-			return;
 		tool.SetDragEnable (false);
 		Vector3 target = tool.transform.position;
 		if (tool.currentCollider != null)
@@ -124,8 +121,6 @@ public class CommonToolLogicManager : MonoBehaviour
 
 	void StartErase (CollisionTriggerTool tool, Action onDone, float step, bool repeat, bool backWhenDone, bool isImage)
 	{
-		if (tool == null)
-			return;
 		Erase erase;
 		bool running = m_erases.TryGetValue (tool, out erase);
 		if (!running) {

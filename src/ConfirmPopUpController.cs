@@ -18,7 +18,6 @@ public class ConfirmPopUpController : MonoBehaviour
 	public Button no;
 
 	Action<bool> m_onResult;
-	bool m_answered;
 
 	public static ConfirmPopUpController CreateAlert ()
 	{
@@ -32,13 +31,7 @@ public class ConfirmPopUpController : MonoBehaviour
 
 	static ConfirmPopUpController Create (string prefabName)
 	{
-		ConfirmPopUpController prefab = Resources.Load<ConfirmPopUpController> (prefabName);
-		if (prefab == null) {
-			Debug.LogError ("ConfirmPopUpController: no prefab " + prefabName);
-			return null;
-		}
-		GameObject canvas = GameObject.FindWithTag ("Canvas");
-		ConfirmPopUpController alert = canvas != null ? Instantiate (prefab, canvas.transform) : Instantiate (prefab);
+		ConfirmPopUpController alert = Instantiate (Resources.Load<ConfirmPopUpController> (prefabName), GameObject.FindWithTag ("Canvas").transform);
 		alert.name = prefabName;
 		alert.transform.SetAsLastSibling ();
 		instance = alert;
@@ -47,19 +40,14 @@ public class ConfirmPopUpController : MonoBehaviour
 
 	void Awake ()
 	{
-		if (yes != null)
-			yes.onClick.AddListener (OnYes);
-		if (no != null)
-			no.onClick.AddListener (OnNo);
+		yes.onClick.AddListener (OnYes);
+		no.onClick.AddListener (OnNo);
 	}
 
 	public void Show (string message, Action<bool> onResult)
 	{
-		instance = this;
 		m_onResult = onResult;
-		if (txtInfo != null)
-			txtInfo.text = message;
-		gameObject.SetActive (true);
+		txtInfo.text = message;
 	}
 
 	void OnYes ()
@@ -74,19 +62,9 @@ public class ConfirmPopUpController : MonoBehaviour
 
 	void Answer (bool result)
 	{
-		if (m_answered)
-			return;
-		m_answered = true;
 		if (instance == this)
 			instance = null;
-		if (m_onResult != null)
-			m_onResult (result);
+		m_onResult (result);
 		Destroy (gameObject);
-	}
-
-	void OnDestroy ()
-	{
-		if (instance == this)
-			instance = null;
 	}
 }

@@ -10,8 +10,6 @@ public static class DisplayGameObjects
 	/// </summary>
 	public static int GetIndexInParent (GameObject go)
 	{
-		if (go == null)
-			return -1;
 		return go.transform.GetSiblingIndex ();
 	}
 }

@@ -22,7 +22,6 @@ public class Loading : MonoBehaviour
 
 	string m_sceneName;
 	float m_delay;
-	bool m_removing;
 
 	public static Loading Create (string sceneName, float delay)
 	{
@@ -42,20 +41,12 @@ public class Loading : MonoBehaviour
 	// nextDelay is read here, so a caller may set it right after Create.
 	IEnumerator Start ()
 	{
-		float wait = m_delay + nextDelay;
-		if (wait > 0f) {
-			yield return new WaitForSeconds (wait);
-		}
-		if (!m_removing) {
-			SceneManager.LoadScene (m_sceneName);
-		}
+		yield return new WaitForSeconds (m_delay + nextDelay);
+		SceneManager.LoadScene (m_sceneName);
 	}
 
 	public void Remove ()
 	{
-		if (m_removing)
-			return;
-		m_removing = true;
 		StartCoroutine (DoRemove ());
 	}
 
@@ -65,16 +56,7 @@ public class Loading : MonoBehaviour
 		if (current == this) {
 			current = null;
 		}
-		if (OnRemoved != null) {
-			OnRemoved (this);
-		}
+		OnRemoved (this);
 		Destroy (gameObject);
-	}
-
-	void OnDestroy ()
-	{
-		if (current == this) {
-			current = null;
-		}
 	}
 }

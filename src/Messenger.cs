@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 /// <summary>
 /// String-keyed event bus. An event may have listeners of any arity; a dispatch reaches those
@@ -56,8 +54,6 @@ public static class Messenger
 			Action<T> a = d as Action<T>;
 			if (a != null)
 				a (arg1);
-			else
-				InvokeIfFits (d, arg1);
 		}
 	}
 
@@ -67,15 +63,11 @@ public static class Messenger
 			Action<T, U> a = d as Action<T, U>;
 			if (a != null)
 				a (arg1, arg2);
-			else
-				InvokeIfFits (d, arg1, arg2);
 		}
 	}
 
 	static void Add (string eventType, Delegate handler)
 	{
-		if (handler == null)
-			return;
 		List<Delegate> list;
 		if (!m_eventTable.TryGetValue (eventType, out list)) {
 			list = new List<Delegate> ();
@@ -87,7 +79,7 @@ public static class Messenger
 	static void Remove (string eventType, Delegate handler)
 	{
 		List<Delegate> list;
-		if (handler == null || !m_eventTable.TryGetValue (eventType, out list))
+		if (!m_eventTable.TryGetValue (eventType, out list))
 			return;
 		list.Remove (handler);
 		if (list.Count == 0)
@@ -101,45 +93,5 @@ public static class Messenger
 		if (!m_eventTable.TryGetValue (eventType, out list))
 			return new Delegate[0];
 		return list.ToArray ();
-	}
-
-	// Other listeners of the same arity still get the event when every argument converts
-	// implicitly, e.g. an int progress reaches an Action<string, float>.
-	static void InvokeIfFits (Delegate d, params object[] args)
-	{
-		ParameterInfo[] ps = d.GetType ().GetMethod ("Invoke").GetParameters ();
-		if (ps.Length != args.Length)
-			return;
-		object[] values = new object[args.Length];
-		for (int i = 0; i < args.Length; i++) {
-			Type type = ps [i].ParameterType;
-			object arg = args [i];
-			if (arg == null) {
-				if (type.IsValueType && Nullable.GetUnderlyingType (type) == null)
-					return;
-			} else if (!type.IsInstanceOfType (arg)) {
-				if (!IsWidening (arg.GetType (), type))
-					return;
-				arg = Convert.ChangeType (arg, type, System.Globalization.CultureInfo.InvariantCulture);
-			}
-			values [i] = arg;
-		}
-		try {
-			d.DynamicInvoke (values);
-		} catch (TargetInvocationException e) {
-			ExceptionDispatchInfo.Capture (e.InnerException).Throw ();
-		}
-	}
-
-	static bool IsWidening (Type from, Type to)
-	{
-		bool integral = from == typeof(int) || from == typeof(short) || from == typeof(byte) || from == typeof(sbyte)
-			|| from == typeof(ushort) || from == typeof(uint) || from == typeof(long) || from == typeof(ulong);
-		if (to == typeof(float) || to == typeof(double))
-			return integral || from == typeof(float);
-		if (to == typeof(long))
-			return from == typeof(int) || from == typeof(short) || from == typeof(byte) || from == typeof(sbyte)
-				|| from == typeof(ushort) || from == typeof(uint);
-		return false;
 	}
 }

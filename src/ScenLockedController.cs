@@ -10,8 +10,6 @@ public class ScenLockedController : MonoBehaviour
 	public string unlockId;
 	public Action removed;
 
-	bool m_removed;
-
 	void Awake ()
 	{
 		Messenger.AddListener (GameManager.EVENT_UNLOCK_LEVEL, OnUnlockLevel);
@@ -24,12 +22,10 @@ public class ScenLockedController : MonoBehaviour
 
 	void OnUnlockLevel ()
 	{
-		if (m_removed || !UnlockManager.instance.GetMapSceneUnlockStatus (unlockId))
+		if (!UnlockManager.instance.GetMapSceneUnlockStatus (unlockId))
 			return;
-		m_removed = true;
 		Messenger.RemoveListener (GameManager.EVENT_UNLOCK_LEVEL, OnUnlockLevel);
 		Destroy (gameObject);
-		if (removed != null)
-			removed ();
+		removed ();
 	}
 }

@@ -59,8 +59,6 @@ public class SoundTimeLinePlayer : MonoBehaviour
 	public IEnumerable<TimeLineData> ReadVoiceData (string csvText)
 	{
 		List<TimeLineData> datas = new List<TimeLineData> ();
-		if (string.IsNullOrEmpty (csvText))
-			return datas;
 
 		string[] lines = csvText.TrimStart ('\uFEFF').Split ('\n');
 		bool header = true;
