@@ -13,26 +13,11 @@ public class DynamicAsset : MonoBehaviour
 
 	void Start ()
 	{
-		if (autoLoad)
-			Load ();
-	}
-
-	void Load ()
-	{
-		if (string.IsNullOrEmpty (url))
+		if (!autoLoad)
 			return;
-		string path = url;
-		if (path.StartsWith ("Resources/"))
-			path = path.Substring ("Resources/".Length);
-		int dot = path.LastIndexOf ('.');
-		if (dot > path.LastIndexOf ('/'))
-			path = path.Substring (0, dot);
-		Texture2D texture = Resources.Load<Texture2D> (path);
-		if (texture == null) {
-			Debug.LogWarning ("DynamicAsset: no texture at " + url);
-			return;
-		}
-		if (replaceMatTexture && material != null)
-			material.mainTexture = texture;
+		string path = url.Substring ("Resources/".Length);
+		path = path.Substring (0, path.LastIndexOf ('.'));
+		if (replaceMatTexture)
+			material.mainTexture = Resources.Load<Texture2D> (path);
 	}
 }

@@ -3,19 +3,18 @@ using UnityEngine.EventSystems;
 using System;
 
 /// <summary>
-/// Dragging along a line, from where the object first was to endPoint (by default its sibling
-/// "targetPos"), while its own Collider2D is enabled. OnFirstDrag is raised on the first drag,
-/// OnFinished when the end is reached; after that it no longer moves.
+/// Dragging along a line, from where the object first was to its sibling "targetPos", while its
+/// own Collider2D is enabled. OnFirstDrag is raised on the first drag, OnFinished when the end is
+/// reached; after that it no longer moves.
 /// </summary>
 public class LineDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
 	const float EndReached = 0.95f;
 
-	public Transform endPoint;
-
 	public event Action OnFirstDrag;
 	public event Action OnFinished;
 
+	Transform m_end;
 	bool m_hasStart;
 	Vector3 m_start;
 	bool m_dragging;
@@ -25,27 +24,18 @@ public class LineDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
 	void Awake ()
 	{
-		if (endPoint == null && transform.parent != null)
-			endPoint = transform.parent.Find ("targetPos");
-	}
-
-	bool CanDrag ()
-	{
-		if (m_finished || endPoint == null || !enabled || !gameObject.activeInHierarchy)
-			return false;
-		Collider2D own = GetComponent<Collider2D> ();
-		return own == null || own.enabled;
+		m_end = transform.parent.Find ("targetPos");
 	}
 
 	public void OnBeginDrag (PointerEventData eventData)
 	{
-		if (m_dragging || !CanDrag ())
+		if (m_finished || !GetComponent<Collider2D> ().enabled)
 			return;
 		if (!m_hasStart) {
 			m_start = transform.position;
 			m_hasStart = true;
 		}
-		m_grab = PointerWorld (eventData.position) - transform.position;
+		m_grab = Camera.main.ScreenToWorldPoint (eventData.position) - transform.position;
 		m_dragging = true;
 	}
 
@@ -58,15 +48,12 @@ public class LineDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 			if (OnFirstDrag != null)
 				OnFirstDrag ();
 		}
-		Vector3 end = endPoint.position;
+		Vector3 end = m_end.position;
 		end.z = m_start.z;
 		Vector3 line = end - m_start;
-		float t = 1f;
-		if (line.sqrMagnitude > 0f) {
-			Vector3 p = PointerWorld (eventData.position) - m_grab;
-			p.z = m_start.z;
-			t = Mathf.Clamp01 (Vector3.Dot (p - m_start, line) / line.sqrMagnitude);
-		}
+		Vector3 p = Camera.main.ScreenToWorldPoint (eventData.position) - m_grab;
+		p.z = m_start.z;
+		float t = Mathf.Clamp01 (Vector3.Dot (p - m_start, line) / line.sqrMagnitude);
 		if (t >= EndReached) {
 			transform.position = end;
 			m_dragging = false;
@@ -81,14 +68,5 @@ public class LineDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 	public void OnEndDrag (PointerEventData eventData)
 	{
 		m_dragging = false;
-	}
-
-	static Vector3 PointerWorld (Vector2 screen)
-	{
-		Camera cam = Camera.main;
-		Vector3 p = new Vector3 (screen.x, screen.y, 0);
-		if (cam != null)
-			p = cam.ScreenToWorldPoint (p);
-		return p;
 	}
 }

@@ -21,8 +21,7 @@ public class ScribbleCleanTool : MonoBehaviour
 
 	void Awake ()
 	{
-		if (drager == null)
-			drager = GetComponent<UGUIDrag> ();
+		drager = GetComponent<UGUIDrag> ();
 		m_lastPosition = transform.position;
 	}
 
@@ -32,7 +31,7 @@ public class ScribbleCleanTool : MonoBehaviour
 		bool moved = position != m_lastPosition;
 		m_lastPosition = position;
 
-		bool painting = !m_completed && painter != null && drager != null && drager.isDragging && painter.Covers (position);
+		bool painting = !m_completed && drager.isDragging && painter.Covers (position);
 		SetPainting (painting);
 		if (!painting || !moved)
 			return;
@@ -56,16 +55,8 @@ public class ScribbleCleanTool : MonoBehaviour
 			AudioManager.Instance.StopMusicByPath (PaintSound);
 	}
 
-	void OnDisable ()
-	{
-		SetPainting (false);
-	}
-
 	public void SetDragEnable (bool enable)
 	{
-		if (drager == null)
-			drager = GetComponent<UGUIDrag> ();
-		if (drager != null)
-			drager.enabled = enable;
+		drager.enabled = enable;
 	}
 }

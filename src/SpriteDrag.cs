@@ -16,20 +16,12 @@ public class SpriteDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 	Vector3 m_offset;
 	Collider2D m_inside;
 
-	bool CanDrag ()
-	{
-		if (!enabled || !gameObject.activeInHierarchy)
-			return false;
-		Collider2D own = GetComponent<Collider2D> ();
-		return own == null || own.enabled;
-	}
-
 	public void OnBeginDrag (PointerEventData eventData)
 	{
-		if (m_dragging || !CanDrag ())
+		if (!GetComponent<Collider2D> ().enabled)
 			return;
 		m_home = transform.position;
-		m_offset = transform.position - PointerWorld (eventData.position);
+		m_offset = transform.position - Camera.main.ScreenToWorldPoint (eventData.position);
 		m_offset.z = 0;
 		m_inside = null;
 		m_dragging = true;
@@ -39,7 +31,7 @@ public class SpriteDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 	{
 		if (!m_dragging)
 			return;
-		Vector3 p = PointerWorld (eventData.position) + m_offset;
+		Vector3 p = Camera.main.ScreenToWorldPoint (eventData.position) + m_offset;
 		p.z = transform.position.z;
 		transform.position = p;
 		CheckTargets ();
@@ -64,12 +56,10 @@ public class SpriteDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 	void CheckTargets ()
 	{
 		SpriteDragHoverListener listener = GetComponent<SpriteDragHoverListener> ();
-		if (listener == null || listener.specifiedTargets == null)
-			return;
 		Collider2D found = null;
 		Vector2 point = transform.position;
 		foreach (Collider2D c in listener.specifiedTargets) {
-			if (c != null && c.enabled && c.gameObject.activeInHierarchy && c.OverlapPoint (point)) {
+			if (c.enabled && c.gameObject.activeInHierarchy && c.OverlapPoint (point)) {
 				found = c;
 				break;
 			}
@@ -79,14 +69,5 @@ public class SpriteDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 		m_inside = found;
 		if (found != null)
 			listener.onHover.Invoke (gameObject, found.gameObject);
-	}
-
-	static Vector3 PointerWorld (Vector2 screen)
-	{
-		Camera cam = Camera.main;
-		Vector3 p = new Vector3 (screen.x, screen.y, 0);
-		if (cam != null)
-			p = cam.ScreenToWorldPoint (p);
-		return p;
 	}
 }

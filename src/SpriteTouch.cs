@@ -5,7 +5,7 @@ using System;
 
 /// <summary>
 /// A tap on a sprite. onDown and onTouch (carrying this touch) fire on pointer down, onClick on the
-/// click; each only while touchEnable at that moment.
+/// click; each only while touchEnable.
 /// </summary>
 public class SpriteTouch : MonoBehaviour, IPointerDownHandler, IPointerClickHandler
 {
@@ -25,16 +25,15 @@ public class SpriteTouch : MonoBehaviour, IPointerDownHandler, IPointerClickHand
 
 	public void OnPointerDown (PointerEventData eventData)
 	{
-		if (!enabled || !touchEnable)
+		if (!touchEnable)
 			return;
 		onDown.Invoke ();
-		if (this != null && touchEnable)
-			onTouch.Invoke (this);
+		onTouch.Invoke (this);
 	}
 
 	public void OnPointerClick (PointerEventData eventData)
 	{
-		if (!enabled || !touchEnable)
+		if (!touchEnable)
 			return;
 		onClick.Invoke ();
 	}

@@ -22,14 +22,10 @@ public class SpriteTouchLock : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Hides the lock mark; save also records a video unlock of this sprite (24 h).
+	/// Hides the lock mark (every caller passes save false).
 	/// </summary>
 	public void Unlock (bool save)
 	{
-		if (save)
-			UnlockManager.instance.SaveSpriteIconUnlock (this);
-		Transform mark = transform.Find ("Lock");
-		if (mark != null)
-			mark.gameObject.SetActive (false);
+		transform.Find ("Lock").gameObject.SetActive (false);
 	}
 }

@@ -23,10 +23,4 @@ public class TouchEvent : MonoBehaviour, IDragHandler
 			isMoving = false;
 		m_draggedThisFrame = false;
 	}
-
-	void OnDisable ()
-	{
-		isMoving = false;
-		m_draggedThisFrame = false;
-	}
 }

@@ -26,23 +26,17 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 	internal event Action Dragged;
 	internal event Action DragEnded;
 
-	bool m_hasHome;
 	Vector3 m_home;
 	Vector3 m_offset;
 	Tween m_backTween;
 
 	void Start ()
 	{
-		if (!m_hasHome) {
-			m_home = transform.position;
-			m_hasHome = true;
-		}
+		m_home = transform.position;
 	}
 
 	bool CanDrag ()
 	{
-		if (!enabled || !gameObject.activeInHierarchy)
-			return false;
 		UIToolCompleteCheck check = GetComponent<UIToolCompleteCheck> ();
 		if (check != null && (!check.touchEnable || check.clickTool))
 			return false;
@@ -54,7 +48,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
 	public void OnBeginDrag (PointerEventData eventData)
 	{
-		if (isDragging || !CanDrag ())
+		if (!CanDrag ())
 			return;
 		if (m_backTween != null && m_backTween.IsActive ()) {
 			// Caught on its way back: home stays where it was.
@@ -62,10 +56,8 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 			m_backTween = null;
 		} else {
 			m_home = transform.position;
-			m_hasHome = true;
 		}
-		Vector3 pointer = PointerWorld (eventData.position);
-		m_offset = transform.position - pointer;
+		m_offset = transform.position - Camera.main.ScreenToWorldPoint (eventData.position);
 		m_offset.z = 0;
 		isDragging = true;
 		if (DragBegan != null)
@@ -76,7 +68,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 	{
 		if (!isDragging)
 			return;
-		Vector3 pointer = PointerWorld (eventData.position) + m_offset;
+		Vector3 pointer = Camera.main.ScreenToWorldPoint (eventData.position) + m_offset;
 		pointer.z = transform.position.z;
 		transform.position = pointer;
 		if (Dragged != null)
@@ -90,7 +82,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 		isDragging = false;
 		if (DragEnded != null)
 			DragEnded ();
-		if (this != null && enabled && gameObject.activeInHierarchy)
+		if (enabled && gameObject.activeInHierarchy)
 			BackPosition ();
 	}
 
@@ -108,10 +100,6 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 	/// </summary>
 	public void BackPosition ()
 	{
-		if (!m_hasHome) {
-			m_home = transform.position;
-			m_hasHome = true;
-		}
 		if (m_backTween != null && m_backTween.IsActive ())
 			m_backTween.Kill ();
 		m_backTween = transform.DOMove (m_home, BackTime).SetEase (Ease.OutQuad).OnComplete (() => {
@@ -119,14 +107,5 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 			if (OnTweenOverAction != null)
 				OnTweenOverAction (gameObject);
 		});
-	}
-
-	static Vector3 PointerWorld (Vector2 screen)
-	{
-		Camera cam = Camera.main;
-		Vector3 p = new Vector3 (screen.x, screen.y, 0);
-		if (cam != null)
-			p = cam.ScreenToWorldPoint (p);
-		return p;
 	}
 }

@@ -25,11 +25,9 @@ public class UIToolCompleteCheck : MonoBehaviour, IPointerClickHandler
 
 	public void OnPointerClick (PointerEventData eventData)
 	{
-		if (!enabled || !clickTool || !touchEnable)
+		if (!clickTool || !touchEnable)
 			return;
-		CollisionTriggerTool tool = GetComponent<CollisionTriggerTool> ();
 		onClick.Invoke (this);
-		if (tool != null)
-			tool.OnToolClick ();
+		GetComponent<CollisionTriggerTool> ().OnToolClick ();
 	}
 }

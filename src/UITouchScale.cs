@@ -17,8 +17,6 @@ public class UITouchScale : MonoBehaviour, IPointerDownHandler
 
 	public void OnPointerDown (PointerEventData eventData)
 	{
-		if (!enabled)
-			return;
 		if (m_press != null && m_press.IsActive ())
 			m_press.Kill (true);
 		m_press = transform.DOScale (transform.localScale * PressScale, PressTime).SetLoops (2, LoopType.Yoyo);

@@ -36,14 +36,8 @@ namespace Level1
         protected override void OnLoadingRemoved()
         {
             base.OnLoadingRemoved();
-            string curSceneName = "Level" + currentLevelIndex;
-            if (curSceneName == "Level1")
-                StartGame();
-            else
-                ShowSceneLock(curSceneName, () =>
-                {
-                    StartGame();
-                });
+            // Level1 is never locked.
+            StartGame();
         }
 
         public void StartGame()
