@@ -100,8 +100,7 @@ public class BaseGameViewController : BasePageManager
 
 	protected IEnumerator DelayCallBack (float delay, Action callBack)
 	{
-		yield return new WaitForSeconds (delay);
-		callBack ();
+		return GameUtils.Util.DelayCall (delay, callBack);
 	}
 
 	/// <summary>

@@ -167,8 +167,7 @@ public class BasePopUp : MonoBehaviour
 
 	protected IEnumerator DelayCallFunc (float delay, Action callBack)
 	{
-		yield return new WaitForSeconds (delay);
-		callBack ();
+		return GameUtils.Util.DelayCall (delay, callBack);
 	}
 
 	/// <summary>
