@@ -33,6 +33,7 @@ public static class Scenes
 		launch.amazon_all_level = "kidsgame.amazon.all_level";
 		launch.amazon_no_ads = "kidsgame.amazon.no_ads";
 		launch.bgVolume = 0.6f;
+		UnlockManager.downloadLink = "https://www.example.com/kidsgame/download.html";
 	}
 
 	static void BuildHomePage ()

@@ -132,13 +132,19 @@ public class BaseGameViewController : BasePageManager
 	}
 
 	/// <summary>
-	/// The drag hint, from the tool to its first target.
+	/// The drag hint, from the tool to its first target, until the tool's drag begins.
 	/// </summary>
 	protected void ShowToolTip (CollisionTriggerTool tool)
 	{
 		foreach (Collider2D target in tool.colliders) {
 			if (target != null) {
 				baseUIController.ShowHandTip (tool.transform.position, target.transform.position);
+				Action hide = null;
+				hide = () => {
+					tool.drager.DragBegan -= hide;
+					baseUIController.HideHandTip ();
+				};
+				tool.drager.DragBegan += hide;
 				return;
 			}
 		}

@@ -123,13 +123,19 @@ public class BasePopUp : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The hand keeps moving from the tool to its first target.
+	/// The hand keeps moving from the tool to its first target until the tool's drag begins.
 	/// </summary>
 	protected void ShowToolTip (CollisionTriggerTool tool)
 	{
 		if (tool.colliders.Length == 0)
 			return;
 		ShowHandTip (tool.transform.position, tool.colliders [0].transform.position);
+		Action hide = null;
+		hide = () => {
+			tool.drager.DragBegan -= hide;
+			HideHandTip ();
+		};
+		tool.drager.DragBegan += hide;
 	}
 
 	protected void ShowHandTip (Vector3 from, Vector3 to, float duration = 1f)

@@ -55,7 +55,7 @@ public class BottomText : MonoBehaviour
 
 	void OnNext ()
 	{
-		HideNext ();
+		HideText ();
 		OnNextClick ();
 	}
 }

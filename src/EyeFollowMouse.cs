@@ -39,7 +39,7 @@ public class EyeFollowMouse : MonoBehaviour
 		if (Input.GetMouseButton (0)) {
 			// Normalized, so the goal is at most one unit from the current position, then clamped
 			// to the box around m_Pos.
-			Vector3 target = Camera.main.ScreenToWorldPoint (Input.mousePosition) - transform.localPosition;
+			Vector3 target = Camera.main.ScreenToWorldPoint (Input.mousePosition) - transform.position;
 			target = target.normalized;
 			Vector3 MousePos = transform.localPosition + target;
 

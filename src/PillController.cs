@@ -156,12 +156,14 @@ public class PillController : BasePopUp
         ballTouchs[ballIndex].touchEnable = false;
         HideHandClickTip();
         curTouchTimes++;
+        int touchTimes = curTouchTimes;
+        int index = ballIndex;
         foreach (Transform t in touch.transform.parent)
         {
             t.DOJump(new Vector3(0, 0, 0.5f), 0.5f, 1,0.5f).SetRelative().SetEase(Ease.OutElastic).OnComplete(delegate {
 
-                if (curTouchTimes >= 3){
-                    t.DOMove(posGroup.GetChild(ballIndex).position, 1f).SetEase(Ease.InElastic);
+                if (touchTimes >= 3){
+                    t.DOMove(posGroup.GetChild(index).position, 1f).SetEase(Ease.InElastic);
                 }
 
             });

@@ -419,9 +419,12 @@ public class Level12Tests : GameTest
 		Host.Wait(1f);
 		DragTo(m.KnifeTool);
 		Host.Wait(1f);
+		Transform first = m.ballTouchs[0].transform;
 		foreach (SpriteTouch ball in m.ballTouchs)
 			for (int k = 0; k < 3; k++)
 				Tap(ball);
+		// The first ball has gone to its plate slot.
+		Assert.Equal(m.posGroup.GetChild(0).position, first.position);
 		Host.Wait(1.5f);
 	}
 

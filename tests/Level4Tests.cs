@@ -222,6 +222,7 @@ public class Level4Tests : GameTest
 		Host.Drag(v.RulerTool.gameObject, target.position);
 		Assert.False(target.Find("Arrow").gameObject.activeSelf);
 		Host.Wait(0.5f);
+		Assert.DoesNotContain(target.GetComponent<Collider2D>(), v.RulerTool.colliders);
 		GameObject ruler2 = g.Find("ruler2").gameObject;
 		Assert.True(ruler2.GetComponent<SpriteRenderer>().enabled);
 		Assert.True(g.Find("ruler3").GetComponent<SpriteRenderer>().enabled);
@@ -272,6 +273,7 @@ public class Level4Tests : GameTest
 
 		Host.Drag(v.ShoeTool.gameObject, shoeTarget.position);
 		Assert.False(shoeTarget.Find("Arrow").gameObject.activeSelf);
+		Assert.False(s.canvas.transform.Find("HandTip").gameObject.activeSelf);
 		Until(() => Shown(v.SizeUI));
 		Host.Wait(1f);
 		Assert.True(Printed("[audio] play Vo/70"));

@@ -285,6 +285,7 @@ public class Level5Tests : GameTest
 		Image vase = popup.transform.Find("Vase4").GetComponent<Image>();
 		for (int i = 0; i < 5; i++)
 			Host.Drag(popup.transform.Find("Flower" + i).gameObject, popup.transform.Find("Vase" + i).position);
+		Assert.False(popup.GetComponent<FlowerPopup>().handUITip.gameObject.activeSelf);
 		Until(() => vase.color.a == 1f);
 		Assert.True(Printed("[particle] play FlowerPopupDone"));
 		Until(() => popup == null);

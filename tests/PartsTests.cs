@@ -83,12 +83,13 @@ public class PartsTests : GameTest
 	public void Parts_EyeShakeAndSperateToolMove()
 	{
 		// EyeFollowMouse: follows a held mouse inside its box, goes back when it is let go.
-		EyeFollowMouse eye = Add<EyeFollowMouse>("Eye");
+		EyeFollowMouse eye = Add<EyeFollowMouse>("Eye", new GameObject("Face").transform);
+		eye.transform.parent.position = new Vector3(20, 0, 0);
 		eye.transform.localPosition = new Vector3(2, 3, 0);
 		eye.radiusX = 0.5f;
 		Host.Step();
 		Host.Drag(eye.gameObject, new Vector3(12, 3, 0), 1f);
-		Assert.InRange(eye.transform.localPosition.x, 2.2f, 2.5f);
+		Assert.InRange(eye.transform.localPosition.x, 1.5f, 1.8f);
 		Near(3f, eye.transform.localPosition.y);
 		Host.Wait(1f);
 		Near(2f, eye.transform.localPosition.x);
@@ -338,8 +339,9 @@ public class PartsTests : GameTest
 		Host.Wait(0.2f);
 		Assert.Equal("walk", anim.state.GetCurrent(0).Animation.name);
 
-		// The callback runs once, when the animation completes.
+		// The callback runs once, when the animation completes; one replaced before that never runs.
 		int done = 0;
+		anim.PlayAnimation("idle", () => done += 10);
 		anim.PlayAnimation("idle", () => done++);
 		Host.Wait(0.9f);
 		Assert.Equal(0, done);

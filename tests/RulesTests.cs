@@ -59,6 +59,7 @@ public class RulesTests : GameTest
 		Assert.True(bar.nextButton.gameObject.activeSelf);
 
 		Host.Click(bar.nextButton.gameObject);
+		Assert.False(bar.text.gameObject.activeSelf || bar.headIcon.gameObject.activeSelf);
 		Host.Wait(0.3f);
 		Assert.True(Printed("[audio] play Vo/l2"));
 		Assert.Equal("Tap the bag", bar.text.text);

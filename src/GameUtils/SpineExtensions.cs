@@ -39,9 +39,11 @@ namespace GameUtils
 				Debug.Log ("remove: " + animationName);
 			};
 
+			Spine.AnimationState.TrackEntryDelegate pending;
+			if (completeEntryDic.TryGetValue (anim, out pending))
+				anim.state.Complete -= pending;
 			anim.state.Complete += onComplete;
 
-			// Overwrites an earlier pending handler for this animation without unsubscribing it.
 			completeEntryDic[anim] = onComplete;
 
 			anim.state.SetAnimation (0, animationName, false);

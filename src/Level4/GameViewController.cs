@@ -312,6 +312,7 @@ namespace Level4
             currentTarget.Find("Arrow").gameObject.SetActive(false);
             CommonToolLogicManager.Instance.HandleMoveToTarget(tool, () =>
             {
+                tool.RemoveCurrentCollider(delegate { }, true);
                 Transform target = currentTarget.parent;
                 SpriteRenderer ruler2 = target.Find("ruler2").GetComponent<SpriteRenderer>();
                 SpriteRenderer ruler3 = target.Find("ruler3").GetComponent<SpriteRenderer>();
