@@ -8,10 +8,6 @@ namespace DG.Tweening
 	{
 		// Waypoints after the start point (the object's position when the component woke up).
 		public List<Vector3> wps = new List<Vector3>();
-		public float duration = 1f;
-		public float delay;
-		public Ease easeType = Ease.OutQuad;
-		public bool isLocal;
 
 		bool hasOrigin;
 		Vector3 origin;
@@ -21,35 +17,26 @@ namespace DG.Tweening
 			RecordOrigin();
 		}
 
-		// Plays the path again from its start point (fromHere: from where the object is, the path shifted with it).
+		// Plays the path again from its start point (fromHere: from where the object is, the path shifted with it),
+		// in world space, over 1 s with OutQuad (the component's defaults).
 		public void DORestart(bool fromHere = false)
 		{
 			RecordOrigin();
 			DOTween.Kill(this);
-			Vector3 shift = fromHere ? new Vector3(Position.x - origin.x, Position.y - origin.y, Position.z - origin.z) : new Vector3(0f, 0f, 0f);
+			Vector3 position = transform.position;
+			Vector3 shift = fromHere ? new Vector3(position.x - origin.x, position.y - origin.y, position.z - origin.z) : new Vector3(0f, 0f, 0f);
 			List<Vector3> points = new List<Vector3>();
 			points.Add(DOTween.AddVector3(origin, shift));
 			foreach (Vector3 p in wps)
 				points.Add(DOTween.AddVector3(p, shift));
-			DOTween.To(() => 0f, d => Position = PointAt(points, d), 1f, duration).SetTarget(this).SetEase(easeType).SetDelay(delay);
+			DOTween.To(() => 0f, d => transform.position = PointAt(points, d), 1f, 1f).SetTarget(this).SetEase(Ease.OutQuad);
 		}
 
 		void RecordOrigin()
 		{
 			if (!hasOrigin) {
-				origin = Position;
+				origin = transform.position;
 				hasOrigin = true;
-			}
-		}
-
-		Vector3 Position
-		{
-			get { return isLocal ? transform.localPosition : transform.position; }
-			set {
-				if (isLocal)
-					transform.localPosition = value;
-				else
-					transform.position = value;
 			}
 		}
 

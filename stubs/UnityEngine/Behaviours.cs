@@ -109,7 +109,7 @@ namespace UnityEngine
         internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<GameObject> held = new List<GameObject>();
-        internal static List<KeyValuePair<double, Object>> destroyQueue = new List<KeyValuePair<double, Object>>();
+        internal static List<Object> destroyQueue = new List<Object>();
         internal static int holdDepth;
         internal static int assetDepth;
         internal static GameObject constructingFor;
@@ -337,10 +337,9 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- destroy
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            if (!Object.IsAlive(obj)) return;
-            destroyQueue.Add(new KeyValuePair<double, Object>(delay > 0 ? time + delay : -1, obj));
+            if (Object.IsAlive(obj)) destroyQueue.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -411,9 +410,9 @@ namespace UnityEngine
 
         static void RunDestroyQueue()
         {
-            List<KeyValuePair<double, Object>> due = destroyQueue.FindAll(p => p.Key <= time + 1e-6);
-            destroyQueue.RemoveAll(p => p.Key <= time + 1e-6);
-            foreach (KeyValuePair<double, Object> p in due) DestroyNow(p.Value);
+            Object[] due = destroyQueue.ToArray();
+            destroyQueue.Clear();
+            foreach (Object o in due) DestroyNow(o);
         }
 
         // ---------------------------------------------------------------- queries
@@ -450,30 +449,15 @@ namespace UnityEngine
             if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject;
             if (ReferenceEquals(srcGo, null) && original is Component) srcGo = ((Component)original).go;
-            if (ReferenceEquals(srcGo, null)) return original.CloneAsset();
+            if (ReferenceEquals(srcGo, null) || !srcGo.asset || srcGo.prefabName == null)
+                throw new NotSupportedException("Instantiate copies only prefabs loaded from Resources.");
 
             BeginHold();
             try
             {
-                GameObject copy;
                 Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-                if (srcGo.asset && srcGo.prefabName != null)
-                {
-                    copy = Resources.BuildPrefab(srcGo.prefabName, false);
-                    MapByPosition(srcGo, copy, map);
-                }
-                else
-                {
-                    List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
-                    copy = CloneTree(srcGo, map, pairs);
-                    foreach (KeyValuePair<Component, Component> p in pairs) Cloner.CopyFields(p.Key, p.Value, map);
-                    if (ReferenceEquals(parent, null) && !ReferenceEquals(srcGo.tr.parentTr, null))
-                    {
-                        copy.tr.localRot = srcGo.tr.rotation;
-                        copy.tr.localPos = srcGo.tr.position;
-                        copy.tr.localScl = srcGo.tr.lossyScale;
-                    }
-                }
+                GameObject copy = Resources.BuildPrefab(srcGo.prefabName, false);
+                MapByPosition(srcGo, copy, map);
                 copy.name = srcGo.name + "(Clone)";
                 if (!ReferenceEquals(parent, null)) copy.tr.SetParent(parent, worldStays);
                 if (placed) { copy.tr.rotation = rot; copy.tr.position = pos; }
@@ -498,33 +482,6 @@ namespace UnityEngine
             }
             for (int i = 0; i < src.tr.children.Count && i < dst.tr.children.Count; i++)
                 MapByPosition(src.tr.children[i].go, dst.tr.children[i].go, map);
-        }
-
-        static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs)
-        {
-            GameObject dst = src.tr is RectTransform ? new GameObject(src.name, typeof(RectTransform)) : new GameObject(src.name);
-            dst.activeSelfField = src.activeSelfField;
-            dst.tag = src.tag;
-            dst.layer = src.layer;
-            map[src] = dst;
-            map[src.tr] = dst.tr;
-            dst.tr.localPos = src.tr.localPos;
-            dst.tr.localRot = src.tr.localRot;
-            dst.tr.localScl = src.tr.localScl;
-            pairs.Add(new KeyValuePair<Component, Component>(src.tr, dst.tr));
-            foreach (Component c in src.components)
-            {
-                if (c is Transform || c.destroyed) continue;
-                Component d = AddComponent(dst, c.GetType(), false);
-                map[c] = d;
-                pairs.Add(new KeyValuePair<Component, Component>(c, d));
-            }
-            foreach (Transform child in src.tr.children)
-            {
-                GameObject cc = CloneTree(child.go, map, pairs);
-                cc.tr.SetParent(dst.tr, false);
-            }
-            return dst;
         }
 
         // ---------------------------------------------------------------- frame loop

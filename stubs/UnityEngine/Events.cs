@@ -16,22 +16,6 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { calls.Clear(); }
 
         internal void Add(Delegate d) { if (d != null) calls.Add(d); }
-
-        // A copy for Instantiate: listeners on copied objects are pointed at the copies.
-        internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
-        {
-            UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-            foreach (Delegate d in calls)
-            {
-                Object target = d.Target as Object;
-                Object mapped;
-                if (!ReferenceEquals(target, null) && map.TryGetValue(target, out mapped))
-                    copy.calls.Add(Delegate.CreateDelegate(d.GetType(), mapped, d.Method));
-                else
-                    copy.calls.Add(d);
-            }
-            return copy;
-        }
     }
 
     [Serializable]
@@ -80,21 +64,9 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
-    // Only a holder for `current`; the host delivers pointer events itself (Host.Click, Host.Drag).
-    public class EventSystem : UIBehaviour
+    // Made by the host, which delivers pointer events itself (Host.Click, Host.Drag).
+    public class PointerEventData
     {
-        public static EventSystem current { get; set; }
-    }
-
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
         public Vector2 position { get; set; }
     }
 

@@ -27,7 +27,6 @@ namespace UnityEngine
             PlayerPrefs.DeleteAll();
             Input.Reset();
             Camera.ResetMain();
-            EventSystem.current = null;
             AudioListener.volume = 1f;
             Application.targetFrameRate = -1;
             Random.InitState(0);
@@ -100,7 +99,7 @@ namespace UnityEngine
             Vector3 p = go.transform.position;
             Vector2 pos = new Vector2(p.x, p.y);
             Input.mouse = new Vector3(p.x, p.y, 0);
-            PointerEventData e = new PointerEventData(EventSystem.current);
+            PointerEventData e = new PointerEventData();
             e.position = pos;
             PointerEvents.Bubble<IPointerDownHandler>(go, e, (h, d) => h.OnPointerDown(d));
             PointerEvents.Bubble<IPointerUpHandler>(go, e, (h, d) => h.OnPointerUp(d));
@@ -118,7 +117,7 @@ namespace UnityEngine
             Vector2 end = new Vector2(worldTo.x, worldTo.y);
             Input.mouse = new Vector3(start.x, start.y, 0);
             Input.mouseHeld[0] = true;
-            PointerEventData e = new PointerEventData(EventSystem.current);
+            PointerEventData e = new PointerEventData();
             e.position = start;
             PointerEvents.Bubble<IPointerDownHandler>(go, e, (h, d) => h.OnPointerDown(d));
             GameObject dragGo = PointerEvents.HandlerObject<IDragHandler>(go);

@@ -2,8 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -40,18 +38,7 @@ namespace UnityEngine
         public override int GetHashCode() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        // Plain assets (materials, clips...) are copied; game objects and components go through Engine.
-        internal virtual Object CloneAsset()
-        {
-            Object copy = (Object)MemberwiseClone();
-            copy.instanceId = nextId++;
-            copy.destroyed = false;
-            copy.name = name + "(Clone)";
-            return copy;
-        }
-
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { Engine.ScheduleDestroy(obj, t); }
+        public static void Destroy(Object obj) { Engine.ScheduleDestroy(obj); }
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
@@ -124,8 +111,6 @@ namespace UnityEngine
         internal bool dontDestroy;
         internal bool heldMark;
         string tagField = "Untagged";
-
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -369,8 +354,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 sizeDelta = new Vector2(100, 100);
-
         // As the design says: the local x/y.
         public Vector2 anchoredPosition
         {
@@ -396,79 +379,4 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Class)]
     public class ExecuteInEditMode : Attribute { }
-}
-
-namespace UnityEngine
-{
-    // What Instantiate copies, as Unity's serializer would: public or [SerializeField] fields of serializable types,
-    // references into the copied hierarchy pointing at the copies. The engine's own components copy all their fields
-    // except [NonSerialized] ones.
-    internal static class Cloner
-    {
-        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
-        internal static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
-        {
-            if (src is Behaviour) ((Behaviour)dst).enabledField = ((Behaviour)src).enabledField;
-            for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Transform); t = t.BaseType)
-                CopyDeclared(t, src, dst, map, 0);
-        }
-
-        static bool IsEngineType(Type t) { return t.Namespace != null && t.Namespace.StartsWith("UnityEngine"); }
-
-        static void CopyDeclared(Type t, object src, object dst, Dictionary<Object, Object> map, int depth)
-        {
-            bool engine = IsEngineType(t);
-            foreach (FieldInfo f in t.GetFields(Fields))
-            {
-                if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsLiteral) continue;
-                if (!engine && (f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || !Serializable(f.FieldType))) continue;
-                f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
-            }
-        }
-
-        static bool Serializable(Type ft)
-        {
-            if (ft.IsPrimitive || ft.IsEnum || ft == typeof(string) || ft.IsValueType) return true;
-            if (typeof(Object).IsAssignableFrom(ft) || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(ft)) return true;
-            if (ft.IsArray) return ft.GetArrayRank() == 1 && Serializable(ft.GetElementType());
-            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(ft.GetGenericArguments()[0]);
-            if (typeof(Delegate).IsAssignableFrom(ft) || ft.IsAbstract || ft.IsInterface) return false;
-            return ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && (ft.Namespace == null || !ft.Namespace.StartsWith("System"));
-        }
-
-        static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
-        {
-            if (v == null) return null;
-            Object o = v as Object;
-            if (!ReferenceEquals(o, null))
-            {
-                Object r;
-                return map.TryGetValue(o, out r) ? r : o;
-            }
-            Type vt = v.GetType();
-            if (vt.IsValueType || v is string || depth > 8) return v;
-            Array a = v as Array;
-            if (a != null)
-            {
-                Array b = Array.CreateInstance(vt.GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) b.SetValue(CopyValue(a.GetValue(i), map, depth + 1), i);
-                return b;
-            }
-            if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                IList b = (IList)Activator.CreateInstance(vt);
-                foreach (object x in (IList)v) b.Add(CopyValue(x, map, depth + 1));
-                return b;
-            }
-            if (v is UnityEngine.Events.UnityEventBase) return ((UnityEngine.Events.UnityEventBase)v).CloneFor(map);
-            if (Serializable(vt) && !typeof(Delegate).IsAssignableFrom(vt))
-            {
-                object copy = RuntimeHelpers.GetUninitializedObject(vt);
-                for (Type t = vt; t != null && t != typeof(object); t = t.BaseType) CopyDeclared(t, v, copy, map, depth + 1);
-                return copy;
-            }
-            return v;
-        }
-    }
 }

@@ -7,14 +7,13 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset = Vector2.zero;
 
         public bool OverlapPoint(Vector2 point)
         {
             Vector3 s = transform.lossyScale;
             if (s.x == 0 || s.y == 0) return false;
             Vector3 local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
-            return ContainsLocal(new Vector2(local.x - offset.x, local.y - offset.y));
+            return ContainsLocal(new Vector2(local.x, local.y));
         }
 
         internal abstract bool ContainsLocal(Vector2 p);
@@ -27,7 +26,7 @@ namespace UnityEngine
 
         internal override bool ContainsLocal(Vector2 p) { return p.sqrMagnitude <= radius * radius; }
 
-        internal Vector2 WorldCenter { get { return transform.TransformPoint(offset); } }
+        internal Vector2 WorldCenter { get { return transform.position; } }
         internal float WorldRadius
         {
             get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); }
@@ -52,7 +51,7 @@ namespace UnityEngine
             float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;
             for (int i = 0; i < 4; i++)
             {
-                Vector2 corner = new Vector2(offset.x + (i % 2 == 0 ? -1 : 1) * size.x / 2, offset.y + (i < 2 ? -1 : 1) * size.y / 2);
+                Vector2 corner = new Vector2((i % 2 == 0 ? -1 : 1) * size.x / 2, (i < 2 ? -1 : 1) * size.y / 2);
                 Vector3 w = transform.TransformPoint(corner);
                 minX = Math.Min(minX, w.x); maxX = Math.Max(maxX, w.x);
                 minY = Math.Min(minY, w.y); maxY = Math.Max(maxY, w.y);
@@ -63,7 +62,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        static Dictionary<long, KeyValuePair<Collider2D, Collider2D>> touching = new Dictionary<long, KeyValuePair<Collider2D, Collider2D>>();
+        static HashSet<long> touching = new HashSet<long>();
 
         static List<Collider2D> LiveColliders()
         {
@@ -94,11 +93,11 @@ namespace UnityEngine
             return x.xMin <= y.xMax && y.xMin <= x.xMax && x.yMin <= y.yMax && y.yMin <= x.yMax;
         }
 
-        // Once a frame: OnTriggerEnter2D when two colliders (one a trigger) start to overlap, OnTriggerExit2D when they stop.
+        // Once a frame: OnTriggerEnter2D when two colliders (one a trigger) start to overlap.
         internal static void TriggerPass()
         {
             List<Collider2D> cols = LiveColliders();
-            Dictionary<long, KeyValuePair<Collider2D, Collider2D>> now = new Dictionary<long, KeyValuePair<Collider2D, Collider2D>>();
+            HashSet<long> now = new HashSet<long>();
             List<KeyValuePair<Collider2D, Collider2D>> enters = new List<KeyValuePair<Collider2D, Collider2D>>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
@@ -106,14 +105,10 @@ namespace UnityEngine
                     Collider2D a = cols[i], b = cols[j];
                     if (ReferenceEquals(a.gameObject, b.gameObject) || (!a.isTrigger && !b.isTrigger) || !Overlaps(a, b)) continue;
                     long key = ((long)Math.Min(a.GetInstanceID(), b.GetInstanceID()) << 32) | (uint)Math.Max(a.GetInstanceID(), b.GetInstanceID());
-                    KeyValuePair<Collider2D, Collider2D> pair = new KeyValuePair<Collider2D, Collider2D>(a, b);
-                    now[key] = pair;
-                    if (!touching.ContainsKey(key)) enters.Add(pair);
+                    now.Add(key);
+                    if (!touching.Contains(key)) enters.Add(new KeyValuePair<Collider2D, Collider2D>(a, b));
                 }
-            List<KeyValuePair<Collider2D, Collider2D>> exits = new List<KeyValuePair<Collider2D, Collider2D>>();
-            foreach (KeyValuePair<long, KeyValuePair<Collider2D, Collider2D>> p in touching) if (!now.ContainsKey(p.Key)) exits.Add(p.Value);
             touching = now;
-            foreach (KeyValuePair<Collider2D, Collider2D> p in exits) { Send(p.Key, p.Value, "OnTriggerExit2D"); Send(p.Value, p.Key, "OnTriggerExit2D"); }
             foreach (KeyValuePair<Collider2D, Collider2D> p in enters) { Send(p.Key, p.Value, "OnTriggerEnter2D"); Send(p.Value, p.Key, "OnTriggerEnter2D"); }
         }
 

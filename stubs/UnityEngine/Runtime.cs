@@ -32,21 +32,14 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
-    {
-        public int width = 100;
-        public int height = 100;
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
-    public class Sprite : Object
-    {
-        public Rect rect;
-    }
+    public class Sprite : Object { }
 
     public class TextAsset : Object
     {
@@ -141,10 +134,10 @@ namespace UnityEngine
     {
         [NonSerialized] bool playing;
 
-        public void Play() { Play(true); }
-        public void Play(bool withChildren)
+        // Children's systems too, as Unity's Play() and Stop() do.
+        public void Play()
         {
-            foreach (ParticleSystem ps in Systems(withChildren))
+            foreach (ParticleSystem ps in gameObject.GetComponentsInChildren<ParticleSystem>(true))
             {
                 if (ps.playing) continue;
                 ps.playing = true;
@@ -152,20 +145,14 @@ namespace UnityEngine
             }
         }
 
-        public void Stop() { Stop(true); }
-        public void Stop(bool withChildren)
+        public void Stop()
         {
-            foreach (ParticleSystem ps in Systems(withChildren))
+            foreach (ParticleSystem ps in gameObject.GetComponentsInChildren<ParticleSystem>(true))
             {
                 if (!ps.playing) continue;
                 ps.playing = false;
                 Host.Print("[particle] stop " + ps.name);
             }
-        }
-
-        ParticleSystem[] Systems(bool withChildren)
-        {
-            return withChildren ? gameObject.GetComponentsInChildren<ParticleSystem>(true) : new ParticleSystem[] { this };
         }
     }
 
@@ -316,12 +303,9 @@ namespace UnityEngine
         static Object MakePlaceholder(Type type, string path)
         {
             if (type == typeof(AudioClip)) { AudioClip c = new AudioClip(); c.name = path; return c; }
-            Texture2D tex = new Texture2D(100, 100);
-            tex.name = path;
-            if (type == typeof(Texture2D)) return tex;
+            if (type == typeof(Texture2D)) { Texture2D tex = new Texture2D(100, 100); tex.name = path; return tex; }
             Sprite s = new Sprite();
             s.name = path;
-            s.rect = new Rect(0, 0, tex.width, tex.height);
             return s;
         }
 

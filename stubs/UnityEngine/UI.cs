@@ -9,19 +9,14 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
-
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
 
-        public void SetNativeSize()
-        {
-            if (sprite == null || rectTransform == null) return;
-            rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
-        }
+        // Sizes are not modelled.
+        public void SetNativeSize() { }
     }
 
     public class RawImage : Graphic { }
@@ -34,8 +29,6 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
-        public bool interactable = true;
-
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
     }
@@ -49,32 +42,12 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IsActive() && interactable) onClick.Invoke();
+            if (IsActive()) onClick.Invoke();
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool> { }
-
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        [SerializeField] bool m_IsOn;
-
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && interactable) isOn = !isOn;
-        }
+        public bool isOn;
     }
 }
