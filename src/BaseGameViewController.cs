@@ -30,10 +30,9 @@ public class BaseGameViewController : BasePageManager
 	HashSet<string> m_doneTools = new HashSet<string> ();
 	bool m_allToolsDone;
 
+	// The level views call base.Start ().
 	protected virtual void Start ()
 	{
-		if (allToolsDic.Count == 0)
-			FillTools ();
 	}
 
 	protected override void PreLoadComplete ()

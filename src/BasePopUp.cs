@@ -134,8 +134,6 @@ public class BasePopUp : MonoBehaviour
 
 	protected void ShowHandTip (Vector3 from, Vector3 to, float duration = 1f)
 	{
-		if (handUITip == null)
-			return;
 		handUITip.DOKill ();
 		handUITip.position = from;
 		handUITip.gameObject.SetActive (true);
@@ -144,24 +142,18 @@ public class BasePopUp : MonoBehaviour
 
 	protected void HideHandTip ()
 	{
-		if (handUITip == null)
-			return;
 		handUITip.DOKill ();
 		handUITip.gameObject.SetActive (false);
 	}
 
 	protected void ShowHandClickTip (Vector3 worldPos)
 	{
-		if (handClickTip == null)
-			return;
 		handClickTip.transform.position = worldPos;
 		handClickTip.SetActive (true);
 	}
 
 	protected void HideHandClickTip ()
 	{
-		if (handClickTip == null)
-			return;
 		handClickTip.SetActive (false);
 	}
 

@@ -66,12 +66,6 @@ public class CollisionTriggerTool : MonoBehaviour
 	void OnDragBegan ()
 	{
 		m_inside = null;
-		if (startDragVoice != null) {
-			AudioSource source = GetComponent<AudioSource> ();
-			if (source == null)
-				source = gameObject.AddComponent<AudioSource> ();
-			source.PlayOneShot (startDragVoice);
-		}
 		SetTipsActive (true);
 		CheckTargets ();
 	}
@@ -136,22 +130,18 @@ public class CollisionTriggerTool : MonoBehaviour
 	public void RemoveCurrentCollider (Action onDone, bool hideArrow)
 	{
 		Collider2D target = currentCollider;
-		if (target != null) {
-			List<Collider2D> list = new List<Collider2D> (colliders);
-			list.Remove (target);
-			colliders = list.ToArray ();
-			Transform arrow = target.transform.Find ("Arrow");
-			if (arrow != null) {
-				if (hideArrow)
-					arrow.gameObject.SetActive (false);
-				List<Transform> tips = new List<Transform> (draggingTips);
-				tips.Remove (arrow);
-				draggingTips = tips.ToArray ();
-			}
-			if (m_inside == target)
-				m_inside = null;
-			currentCollider = null;
-		}
+		List<Collider2D> list = new List<Collider2D> (colliders);
+		list.Remove (target);
+		colliders = list.ToArray ();
+		Transform arrow = target.transform.Find ("Arrow");
+		if (hideArrow)
+			arrow.gameObject.SetActive (false);
+		List<Transform> tips = new List<Transform> (draggingTips);
+		tips.Remove (arrow);
+		draggingTips = tips.ToArray ();
+		if (m_inside == target)
+			m_inside = null;
+		currentCollider = null;
 		onDone ();
 	}
 

@@ -42,10 +42,7 @@ public class CommonToolLogicManager : MonoBehaviour
 	public void HandleMoveToTarget (CollisionTriggerTool tool, Action onDone, float duration = 0.2f, Vector3 offset = default(Vector3))
 	{
 		tool.SetDragEnable (false);
-		Vector3 target = tool.transform.position;
-		if (tool.currentCollider != null)
-			target = tool.currentCollider.transform.position;
-		target += offset;
+		Vector3 target = tool.currentCollider.transform.position + offset;
 		target.z = tool.transform.position.z;
 		tool.transform.DOMove (target, duration).OnComplete (() => {
 			if (onDone != null)
@@ -58,11 +55,6 @@ public class CommonToolLogicManager : MonoBehaviour
 	/// </summary>
 	public void HandleArmatureAlphaChange (Bone2D.Armature arm, Color to, float duration, Action onDone = null)
 	{
-		if (arm == null) {
-			if (onDone != null)
-				onDone ();
-			return;
-		}
 		Bone2D.Slot[] slots = arm.GetComponentsInChildren<Bone2D.Slot> (true);
 		Color[] from = new Color[slots.Length];
 		for (int i = 0; i < slots.Length; i++) {
@@ -72,10 +64,8 @@ public class CommonToolLogicManager : MonoBehaviour
 		float t = 0f;
 		DOTween.To (() => t, v => {
 			t = v;
-			for (int i = 0; i < slots.Length; i++) {
-				if (slots [i] != null)
-					slots [i].color = Color.Lerp (from [i], to, v);
-			}
+			for (int i = 0; i < slots.Length; i++)
+				slots [i].color = Color.Lerp (from [i], to, v);
 		}, 1f, duration).SetTarget (arm).OnComplete (() => {
 			if (onDone != null)
 				onDone ();
@@ -87,11 +77,6 @@ public class CommonToolLogicManager : MonoBehaviour
 	/// </summary>
 	public void HandleSlotAlphaChange (Bone2D.Slot slot, Color to, float duration, Action onDone = null)
 	{
-		if (slot == null) {
-			if (onDone != null)
-				onDone ();
-			return;
-		}
 		DOTween.Kill (slot);
 		DOTween.To (() => slot.color, c => slot.color = c, to, duration).SetTarget (slot).OnComplete (() => {
 			if (onDone != null)
@@ -144,8 +129,7 @@ public class CommonToolLogicManager : MonoBehaviour
 	{
 		while (tool != null) {
 			Collider2D target = tool.currentCollider;
-			bool dragged = tool.drager == null || tool.drager.isDragging;
-			if (target != null && dragged && target.OverlapPoint (tool.transform.position)) {
+			if (tool.drager.isDragging && target.OverlapPoint (tool.transform.position)) {
 				bool wasDone = tool.progress >= 1f;
 				tool.progress = Mathf.Min (1f, tool.progress + erase.step);
 				SetTargetAlpha (target, erase.isImage, 1f - tool.progress);
@@ -167,31 +151,24 @@ public class CommonToolLogicManager : MonoBehaviour
 	{
 		if (isImage) {
 			Image image = target.GetComponentInParent<Image> ();
-			if (image != null) {
-				Color c = image.color;
-				c.a = alpha;
-				image.color = c;
-			}
+			Color c = image.color;
+			c.a = alpha;
+			image.color = c;
 		} else {
 			Bone2D.Slot slot = target.GetComponentInParent<Bone2D.Slot> ();
-			if (slot != null) {
-				Color c = slot.color;
-				c.a = alpha;
-				slot.color = c;
-			}
+			Color c = slot.color;
+			c.a = alpha;
+			slot.color = c;
 		}
 	}
 
 	static void SendBack (CollisionTriggerTool tool)
 	{
 		UGUIDrag drager = tool.drager;
-		if (drager == null)
-			return;
 		Action<GameObject> back = null;
 		back = go => {
 			drager.OnTweenOverAction -= back;
-			if (tool != null)
-				tool.SetDragEnable (true);
+			tool.SetDragEnable (true);
 		};
 		drager.OnTweenOverAction += back;
 		tool.SetDragEnable (false);

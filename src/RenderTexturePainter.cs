@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The canvas a ScribbleCleanTool paints on. It keeps how much of it is painted, 0 to 1; the area
-/// is its Collider2D (anywhere when it has none).
+/// is its Collider2D.
 /// </summary>
 public class RenderTexturePainter : MonoBehaviour
 {
@@ -14,8 +14,7 @@ public class RenderTexturePainter : MonoBehaviour
 
 	internal bool Covers (Vector3 worldPos)
 	{
-		Collider2D area = GetComponent<Collider2D> ();
-		return area == null || area.OverlapPoint (worldPos);
+		return GetComponent<Collider2D> ().OverlapPoint (worldPos);
 	}
 
 	internal void Paint (float amount)

@@ -31,6 +31,14 @@ public class Level12Tests : GameTest
 		return c;
 	}
 
+	// The towels' target: a slot they wipe away.
+	static CircleCollider2D Wet(Transform parent, float x, float y)
+	{
+		CircleCollider2D c = Target("Wet", parent, x, y, 3.5f);
+		c.gameObject.AddComponent<Bone2D.Slot>();
+		return c;
+	}
+
 	// A dragged tool; gated: it has a UIToolCompleteCheck with touch off (click tool when click).
 	static CollisionTriggerTool Tool(string name, Transform parent, float x, float y, UnityAction<CollisionTriggerTool> hover, Collider2D target, bool gated = false, bool click = false)
 	{
@@ -155,7 +163,7 @@ public class Level12Tests : GameTest
 		left.AddComponent<Image>().enabled = false;
 		left.AddComponent<Bone2D.Slot>();
 		N("pin", left.transform).SetActive(false);
-		CircleCollider2D first = Target("spot", left.transform, 0, 0);
+		CircleCollider2D first = ArrowTarget("spot", left.transform, 0, 0);
 		C<ParticleSystem>("spark", first.transform);
 		c.NeedleTool = Tool("Needle", r, -4, 0, c.OnNeedleToolHover, first);
 		c.dish = N("Dish", r, 0, -3).transform;
@@ -166,17 +174,19 @@ public class Level12Tests : GameTest
 			CollisionTriggerTool t = Tool((i < 4 ? "L" : "R") + i, slots, i - 4, -3, c.OnNeedleToolHover2, Target("at", hole, 0, 0));
 			t.GetComponent<Image>().raycastTarget = false;
 		}
-		c.BrushTool = Tool("Brush", r, -5, -4, c.OnBrushHover, Target("Skin", r, 4, 4), true, true);
+		CircleCollider2D skin = ArrowTarget("Skin", r, 4, 4);
+		skin.gameObject.AddComponent<Bone2D.Slot>();
+		c.BrushTool = Tool("Brush", r, -5, -4, c.OnBrushHover, skin, true, true);
 		c.BrushTool.GetComponent<UIToolCompleteCheck>().onClick.AddListener(c.OnBrushClick);
 		N("brush", c.BrushTool.transform);
-		c.TowelTool = Tool("Towel", r, 0, -5, c.OnTowelHover, Target("Wet", r, 0, -1, 3.5f), true);
+		c.TowelTool = Tool("Towel", r, 0, -5, c.OnTowelHover, Wet(r, 0, -1), true);
 		return c.gameObject;
 	}
 
 	static GameObject TowelPopup()
 	{
 		TowelController c = Popup<TowelController>("TowelPopup");
-		c.towelTool = Tool("Towel", c.transform, 0, -4, c.OnTowelHover, Target("Wet", c.transform, 0, 0, 3.5f));
+		c.towelTool = Tool("Towel", c.transform, 0, -4, c.OnTowelHover, Wet(c.transform, 0, 0));
 		return c.gameObject;
 	}
 
@@ -273,7 +283,7 @@ public class Level12Tests : GameTest
 	{
 		MadicineController c = Popup<MadicineController>("MadicinePopup");
 		Transform r = c.transform;
-		CircleCollider2D basket = Target("Basket", r, 0, 0);
+		CircleCollider2D basket = ArrowTarget("Basket", r, 0, 0);
 		c.Basket = basket.transform;
 		c.Mask = N("Mask", r);
 		c.Mask.SetActive(false);
@@ -329,6 +339,7 @@ public class Level12Tests : GameTest
 		c.MashineTouch = C<SpriteTouch>("Machine", r);
 		C<TouchEvent>("Rub", r, 0, 3);
 		CircleCollider2D pot = Target("Pot", r, 0, 0);
+		pot.gameObject.AddComponent<Bone2D.Slot>();
 		c.MushroomTool = Tool("Mushroom", r, -3, -3, c.OnMushroomHover, pot);
 		c.MadicineTool = Tool("Madicine", r, 0, -3, c.OnMagicHover, pot);
 		C<ParticleSystem>("drip", c.MadicineTool.transform);

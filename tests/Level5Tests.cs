@@ -116,6 +116,7 @@ public class Level5Tests : GameTest
 			LevelScene.Go("Appay (1)", content, -2, 2);
 			LevelScene.Go("cake_cream", LevelScene.Go("cake_cream", LevelScene.Go("slots", LevelScene.Go("cake", content, 0, 0).transform, 0, 0).transform, 0, 0).transform, 0, 0);
 			p.painter = LevelScene.Go("Painter", content, 0, 0).AddComponent<RenderTexturePainter>();
+			p.painter.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(8, 8);
 			GameObject brush = LevelScene.Go("Brush", content, -3, -3, true);
 			brush.AddComponent<UGUIDrag>();
 			p.brushTool = brush.AddComponent<ScribbleCleanTool>();
