@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// String-keyed event bus. An event may have listeners of any arity; a dispatch reaches those
-/// whose parameters fit its arguments and skips the others.
+/// String-keyed event bus. A dispatch reaches the listeners whose parameters fit its arguments
+/// and skips the others.
 /// </summary>
 public static class Messenger
 {
@@ -14,27 +14,7 @@ public static class Messenger
 		Add (eventType, handler);
 	}
 
-	public static void AddListener<T> (string eventType, Action<T> handler)
-	{
-		Add (eventType, handler);
-	}
-
-	public static void AddListener<T, U> (string eventType, Action<T, U> handler)
-	{
-		Add (eventType, handler);
-	}
-
 	public static void RemoveListener (string eventType, Action handler)
-	{
-		Remove (eventType, handler);
-	}
-
-	public static void RemoveListener<T> (string eventType, Action<T> handler)
-	{
-		Remove (eventType, handler);
-	}
-
-	public static void RemoveListener<T, U> (string eventType, Action<T, U> handler)
 	{
 		Remove (eventType, handler);
 	}

@@ -6,7 +6,7 @@ using UnityEngine;
 public class PresentPopupController : BasePopUp
 {
 	/// <summary>
-	/// True once every gift has been given; the level end then goes straight to the map.
+	/// When true, the level end goes straight to the map.
 	/// </summary>
 	public static bool AllPresentGot;
 

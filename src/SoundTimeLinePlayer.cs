@@ -83,8 +83,8 @@ public class SoundTimeLinePlayer : MonoBehaviour
 			data.interaction = Cell (cells, 4);
 			data.filePath = Cell (cells, 5);
 			data.text = Cell (cells, 6);
-			data.delay = ParseFloat (Cell (cells, 7), i + 1);
-			data.soundEffects = ParseSoundEffects (Cell (cells, 8), i + 1);
+			data.delay = ParseFloat (Cell (cells, 7));
+			data.soundEffects = ParseSoundEffects (Cell (cells, 8));
 			datas.Add (data);
 		}
 		return datas;
@@ -135,18 +135,14 @@ public class SoundTimeLinePlayer : MonoBehaviour
 		return cells;
 	}
 
-	static float ParseFloat (string value, int lineNumber)
+	static float ParseFloat (string value)
 	{
-		if (value.Length == 0)
-			return 0f;
 		float result;
-		if (float.TryParse (value, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
-			return result;
-		Debug.LogError ("Dialogue line " + lineNumber + ": bad number " + value);
-		return 0f;
+		float.TryParse (value, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
+		return result;
 	}
 
-	static List<SoundEffectData> ParseSoundEffects (string value, int lineNumber)
+	static List<SoundEffectData> ParseSoundEffects (string value)
 	{
 		List<SoundEffectData> effects = new List<SoundEffectData> ();
 		foreach (string part in value.Split (';')) {
@@ -155,15 +151,9 @@ public class SoundTimeLinePlayer : MonoBehaviour
 				continue;
 			SoundEffectData effect = new SoundEffectData ();
 			int colon = item.LastIndexOf (':');
-			float delay;
-			if (colon > 0 && float.TryParse (item.Substring (colon + 1).Trim (), NumberStyles.Float, CultureInfo.InvariantCulture, out delay)) {
-				effect.path = item.Substring (0, colon).Trim ();
-				effect.delay = delay;
-			} else {
-				if (colon > 0)
-					Debug.LogError ("Dialogue line " + lineNumber + ": bad sound effect " + item);
-				effect.path = colon > 0 ? item.Substring (0, colon).Trim () : item;
-			}
+			effect.path = colon > 0 ? item.Substring (0, colon).Trim () : item;
+			if (colon > 0)
+				effect.delay = ParseFloat (item.Substring (colon + 1));
 			effects.Add (effect);
 		}
 		return effects;

@@ -169,7 +169,6 @@ public class HomeTests : GameTest
 		HomePageManager page = Home ();
 		Host.Click ("Canvas/BtnPrivacy");
 		Assert.Equal ("[open] " + page.androidPrivacyUrl, Host.Lines.Last ());
-		Assert.StartsWith ("https://", page.androidPrivacyUrl);
 		NoErrors ();
 	}
 

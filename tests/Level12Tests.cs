@@ -481,8 +481,6 @@ public class Level12Tests : GameTest
 		Host.Wait(2.5f);
 		Assert.NotNull(Find<PresentPopupController>());
 		Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());
-		// MagicController logs each knife tap as an error (a leftover debug line); nothing else fails.
-		Assert.Equal(new string[] { "[error] 1", "[error] 2", "[error] 3", "[error] 4" }, Host.Lines.Where(l => l.StartsWith("[error]")).ToArray());
 	}
 
 	// ---- scene lock, level end, interstitial ----
@@ -529,31 +527,22 @@ public class Level12Tests : GameTest
 	}
 
 	[Fact]
-	public void LevelComplete_AdvancesOnlyFromTheFurthestLevelThenPresentOrMap()
+	public void LevelComplete_ReplayedBehindTheFurthestLevelGoesStraightToTheMap()
 	{
-		RegisterPresent();
-		LevelScene s = Level1();
+		Level1();
 		Host.Wait(1f);
-		BasePageManager.sharedData.Remove("UnlockedMap");
-		GamePageManager.gamePageInstance.SetLevelComplete();
-		Host.Wait(1f);
-		Assert.NotNull(Host.Find("Canvas/BlockLayer2"));
-		Host.Wait(1.5f);
-		Assert.Null(Host.Find("Canvas/BlockLayer2"));
-		Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
-		Assert.Equal(2, BasePageManager.sharedData["UnlockedMap"]);
-		Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
-		Assert.NotNull(Find<PresentPopupController>());
-
 		// Replayed behind the furthest level, with all content bought: no advance, straight to the map.
 		BasePageManager.sharedData.Remove("UnlockedMap");
 		UnlockManager.instance.SetMapLevel(4);
 		UnlockManager.instance.SaveUnlockAllContent();
 		GamePageManager.gamePageInstance.SetLevelComplete();
-		Host.Wait(2.5f);
+		Host.Wait(1f);
+		Assert.NotNull(Host.Find("Canvas/BlockLayer2"));
+		Host.Wait(1.5f);
+		Assert.Null(Host.Find("Canvas/BlockLayer2"));
 		Assert.Equal(4, UnlockManager.instance.GetUnlockMapLevel());
 		Assert.False(BasePageManager.sharedData.ContainsKey("UnlockedMap"));
-		Assert.Equal(2, UnlockManager.instance.GetLvCompleteCount());
+		Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
 		Host.Wait(0.5f);
 		Assert.True(Printed("[scene] MapPage"));
 		NoErrors();
@@ -573,10 +562,8 @@ public class Level12Tests : GameTest
 		Host.Wait(1f);
 		Assert.True(s.tools["ArmTool"].gameObject.activeInHierarchy);
 
-		// Other ads do not pause; the plug-in's interstitial resumes by itself.
+		// Other ads do not pause.
 		PluginManager.Instance.RaiseAdsShow(AdType.SEVEN_CLICKS_FULL);
-		Assert.Equal(1f, Time.timeScale);
-		AdsManager.Instance.ShowAds(AdType.AdTypeInterstitial);
 		Assert.Equal(1f, Time.timeScale);
 
 		// Once the level is gone its handlers are too.

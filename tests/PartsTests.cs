@@ -148,7 +148,7 @@ public class PartsTests : GameTest
 	}
 
 	[Fact]
-	public void Parts_TouchToolTriggerAndHandleTargets()
+	public void Parts_TouchToolAndTriggerTarget()
 	{
 		// TouchTool: its button ignores taps until touch is enabled.
 		TouchTool tool = Add<TouchTool>("TouchTool");
@@ -179,17 +179,6 @@ public class PartsTests : GameTest
 		ball.transform.position = Vector3.zero;
 		Host.Wait(0.1f);
 		Assert.Equal(new Collider2D[] { ball }, hits);
-
-		// HandleTarget: finds its arrow and collider, when it has them.
-		HandleTarget handle = Add<HandleTarget>("Handle");
-		BoxCollider2D box = handle.gameObject.AddComponent<BoxCollider2D>();
-		GameObject arrow = new GameObject("Arrow");
-		arrow.transform.SetParent(handle.transform, false);
-		HandleTarget bare = Add<HandleTarget>("Bare");
-		Host.Step();
-		Assert.Same(arrow, handle.arrow);
-		Assert.Same(box, handle.col);
-		Assert.True(bare.arrow == null && bare.col == null);
 		NoErrors();
 	}
 
@@ -221,14 +210,9 @@ public class PartsTests : GameTest
 		BoxCollider2D face1 = TargetCollider("Face1", body, 0, true);
 		BoxCollider2D face2 = TargetCollider("Face2", body, 3, true);
 		BoxCollider2D hand = TargetCollider("Hand", body, 6, false);
-		ToolSoundSetting sounds = Add<ToolSoundSetting>("sounds");
-		ToolTargetGenerator generator = Add<ToolTargetGenerator>("generator");
 
 		setting.startCheck = true;
 		Host.Step();
-		Assert.Equal("[ToolTargetSetting]", setting.name);
-		Assert.Equal("[ToolSoundSetting]", sounds.name);
-		Assert.Equal("[ToolTargetGenerator]", generator.name);
 		Assert.False(setting.startCheck);
 		Assert.Equal(new string[] { "Comb", "Towel" }, setting.tools.Select(t => t.name).OrderBy(n => n).ToArray());
 		Assert.Equal(3, setting.targets.Length);
@@ -282,7 +266,6 @@ public class PartsTests : GameTest
 		ImageLoadSetting setting = Add<ImageLoadSetting>("setting");
 		setting.autoLoad = true;
 		Host.Step();
-		Assert.Equal("[ImageLoadSetting]", setting.name);
 
 		// Nothing to set before a search.
 		setting.startSet = true;

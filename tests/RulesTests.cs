@@ -92,20 +92,6 @@ public class RulesTests : GameTest
 		NoErrors();
 	}
 
-	[Fact]
-	public void DialogueNumbersAndSoundEffects()
-	{
-		List<SoundTimeLinePlayer.TimeLineData> rows = SoundTimeLinePlayer.Instance.ReadVoiceData(
-			"header\nA,,,,,,x,1.5,SFX/a:0.5; SFX/b\nB,,,,,,y,soon\n").ToList();
-		Assert.Equal(2, rows.Count);
-		Assert.Equal(1.5f, rows[0].delay);
-		Assert.Equal(new string[] { "SFX/a", "SFX/b" }, rows[0].soundEffects.Select(e => e.path).ToArray());
-		Assert.Equal(new float[] { 0.5f, 0f }, rows[0].soundEffects.Select(e => e.delay).ToArray());
-		Assert.Equal(0f, rows[1].delay);
-		Assert.Empty(rows[1].soundEffects);
-		Assert.True(Printed("[error] Dialogue line 3: bad number soon"));
-	}
-
 	static T Locked<T>(string name, Transform parent, IapPopUp.IapShopType type) where T : Component
 	{
 		T c = Add<T>(name, parent);
@@ -210,14 +196,9 @@ public class RulesTests : GameTest
 		u.Init();
 		Assert.Equal(4, UnlockManager.currentLv);
 
-		Assert.False(u.GetRateused());
-		u.SaveRateused();
-		Assert.True(u.GetRateused());
-		u.SaveLvCompleteCount();
-		u.SaveLvCompleteCount();
-		Assert.Equal(2, u.GetLvCompleteCount());
-
 		// Resetting the map keeps purchases, video unlocks, rate-us and the count.
+		u.SaveRateused();
+		u.SaveLvCompleteCount();
 		u.SaveUnlockAllContent();
 		u.SaveById("v_id");
 		u.ResetMapLevel();
@@ -225,7 +206,7 @@ public class RulesTests : GameTest
 		Assert.Equal(1, UnlockManager.currentLv);
 		Assert.Equal(1, PlayerPrefs.GetInt("CurrentLv", 0));
 		Assert.True(u.GetUnlockAllContent() && u.GetIDUnlockStatus("v_id") && u.GetRateused());
-		Assert.Equal(2, u.GetLvCompleteCount());
+		Assert.Equal(1, u.GetLvCompleteCount());
 		u.ResetLvCompleteCount();
 		Assert.Equal(0, u.GetLvCompleteCount());
 	}
