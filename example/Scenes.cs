@@ -24,14 +24,6 @@ public static class Scenes
 		launch.ios_all_content = "com.example.kidsgame.all_content";
 		launch.ios_all_level = "com.example.kidsgame.all_level";
 		launch.ios_no_ads = "com.example.kidsgame.no_ads";
-		launch.gp_full_version = "kidsgame_full_version";
-		launch.gp_all_content = "kidsgame_all_content";
-		launch.gp_all_level = "kidsgame_all_level";
-		launch.gp_no_ads = "kidsgame_no_ads";
-		launch.amazon_full_version = "kidsgame.amazon.full_version";
-		launch.amazon_all_content = "kidsgame.amazon.all_content";
-		launch.amazon_all_level = "kidsgame.amazon.all_level";
-		launch.amazon_no_ads = "kidsgame.amazon.no_ads";
 		launch.bgVolume = 0.6f;
 	}
 
@@ -41,9 +33,7 @@ public static class Scenes
 		canvas.tag = "Canvas";
 
 		HomePageManager page = new GameObject ("HomePageManager").AddComponent<HomePageManager> ();
-		page.iosPrivacyUrl = "https://www.example.com/kidsgame/privacy-ios.html";
 		page.androidPrivacyUrl = "https://www.example.com/kidsgame/privacy.html";
-		page.bg = new GameObject ("bg").AddComponent<SpriteRenderer> ();
 		page.skAnimation = Skeleton ("StartPage", null, "starpage", 6.667f, "starpagestandby", 4f);
 
 		page.btnPrivacy = HomeButton (canvas, "BtnPrivacy", -860, 440);
