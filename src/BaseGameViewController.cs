@@ -138,12 +138,7 @@ public class BaseGameViewController : BasePageManager
 		foreach (Collider2D target in tool.colliders) {
 			if (target != null) {
 				baseUIController.ShowHandTip (tool.transform.position, target.transform.position);
-				Action hide = null;
-				hide = () => {
-					tool.drager.DragBegan -= hide;
-					baseUIController.HideHandTip ();
-				};
-				tool.drager.DragBegan += hide;
+				tool.OnNextDragBegan (baseUIController.HideHandTip);
 				return;
 			}
 		}

@@ -130,12 +130,7 @@ public class BasePopUp : MonoBehaviour
 		if (tool.colliders.Length == 0)
 			return;
 		ShowHandTip (tool.transform.position, tool.colliders [0].transform.position);
-		Action hide = null;
-		hide = () => {
-			tool.drager.DragBegan -= hide;
-			HideHandTip ();
-		};
-		tool.drager.DragBegan += hide;
+		tool.OnNextDragBegan (HideHandTip);
 	}
 
 	protected void ShowHandTip (Vector3 from, Vector3 to, float duration = 1f)

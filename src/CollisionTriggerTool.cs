@@ -116,6 +116,19 @@ public class CollisionTriggerTool : MonoBehaviour
 		onClick.Invoke (this);
 	}
 
+	/// <summary>
+	/// callBack runs once, when the tool's next drag begins.
+	/// </summary>
+	internal void OnNextDragBegan (Action callBack)
+	{
+		Action once = null;
+		once = () => {
+			drager.DragBegan -= once;
+			callBack ();
+		};
+		drager.DragBegan += once;
+	}
+
 	public void SetDragEnable (bool enable)
 	{
 		Hook ();
