@@ -24,12 +24,13 @@ public class CreatSecondIcons : MonoBehaviour {
 	public float CheckScale = 1f;
 
 	private int startIndex;
-	private int endIndex = 15;
+	private int endIndex = 16;
 
 	List<Sprite> iconLists = new List<Sprite>();
 
 	void Init() {
 #if UNITY_EDITOR
+		iconLists.Clear();
 		for (int i = 0; i < endIndex; i++) {
 			Texture2D icon = null;
 			icon = UnityEditor.AssetDatabase.LoadAssetAtPath<Texture2D>(AtlasPath + "/" + IconName + "_" + string.Format("{0:D2}", i + 1) + back);

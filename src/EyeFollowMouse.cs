@@ -40,6 +40,7 @@ public class EyeFollowMouse : MonoBehaviour
 			// Normalized, so the goal is at most one unit from the current position, then clamped
 			// to the box around m_Pos.
 			Vector3 target = Camera.main.ScreenToWorldPoint (Input.mousePosition) - transform.position;
+			target.z = 0;
 			target = target.normalized;
 			Vector3 MousePos = transform.localPosition + target;
 

@@ -90,7 +90,7 @@ public class FoodPopup : BasePopUp
         Shake(container.Find("Content/cake/slots/cake_cream/cake_cream").transform, () => {
             handUITip.gameObject.SetActive(true);
             // The tip moves by a relative offset eight times, then hides itself.
-            handUITip.transform.DOLocalMove(handUITip.position + new Vector3(150,300), 1).SetRelative().SetLoops(8).OnComplete(() => { handUITip.gameObject.SetActive(false); });
+            handUITip.transform.DOLocalMove(new Vector3(150,300), 1).SetRelative().SetLoops(8).OnComplete(() => { handUITip.gameObject.SetActive(false); });
         },0.001f,1);
     }
     protected override void OnClose()

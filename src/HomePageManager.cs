@@ -146,8 +146,7 @@ public class HomePageManager : GamePageManager {
 
 	public void OnClickPrivacy()
 	{
-		// Always opens the Android link, even on iOS.
-		Application.OpenURL (androidPrivacyUrl);
+		Application.OpenURL (Application.platform == RuntimePlatform.IPhonePlayer ? iosPrivacyUrl : androidPrivacyUrl);
 	}
 
 	void OnDisable()

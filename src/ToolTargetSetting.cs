@@ -32,9 +32,10 @@ public class ToolTargetSetting : MonoBehaviour {
 	private void StartCheckTargets(){
 		var colliders = FindObjectsOfType<Collider2D>();
 		targets = new GameObject[colliders.Length];
+		toolTarget.Clear();
 		foreach(var c in colliders){
 			var tName = c.name;
-			var belongName = c.transform.parent.name;
+			var belongName = c.transform.parent != null ? c.transform.parent.name : string.Empty;
 			var countIndex = 0;
 			if(toolTarget.ContainsKey(tName)){
 				countIndex = toolTarget[tName];
@@ -53,7 +54,7 @@ public class ToolTargetSetting : MonoBehaviour {
 
 	private void StartCheckTools(){
 		var tools = FindObjectsOfType<UGUIDrag>();
-		if(toolTargetNames == null){
+		if(toolTargetNames == null || toolTargetNames.Length != tools.Length){
 			toolTargetNames = new string[tools.Length];
 		}
 		this.tools = new GameObject[tools.Length];

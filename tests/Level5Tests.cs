@@ -297,6 +297,11 @@ public class Level5Tests : GameTest
 	void Cake()
 	{
 		FoodPopup food = Open("CakeTool", "FoodPopup").GetComponent<FoodPopup>();
+		// After the cream shake the hand moves by its small offset from where it stands, eight times.
+		food.handUITip.localPosition = new Vector3(1, 2, 0);
+		Until(() => food.handUITip.gameObject.activeSelf);
+		Until(() => !food.handUITip.gameObject.activeSelf, 9f);
+		Assert.True((food.handUITip.localPosition - new Vector3(151, 302, 0)).magnitude < 1e-3f);
 		GameObject cherry = food.flowerTool.gameObject;
 		Slot slot = food.flowerTool.colliders[0].GetComponent<Slot>();
 		// The topping waits for the brushing.

@@ -212,6 +212,8 @@ public class PartsTests : GameTest
 		BoxCollider2D face2 = TargetCollider("Face2", body, 3, true);
 		BoxCollider2D hand = TargetCollider("Hand", body, 6, false);
 
+		// The editor serializes the names as an empty array.
+		setting.toolTargetNames = new string[0];
 		setting.startCheck = true;
 		Host.Step();
 		Assert.False(setting.startCheck);

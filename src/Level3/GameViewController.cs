@@ -527,17 +527,16 @@ namespace Level3
         }
 
         /// <summary>
-        /// Flies a copy of the picked icon to the big gem slot, then hides it and puts it back. The
-        /// gem 2 path also uses the big slot's position as its jump target. go must have an "Icon"
-        /// child with an Image.
+        /// Flies a copy of the picked icon to the gem slot it changes, then hides it and puts it back.
+        /// go must have an "Icon" child with an Image.
         /// </summary>
-        private void DiamondShow(GameObject go, System.Action callBack)
+        private void DiamondShow(GameObject go, Slot slot, System.Action callBack)
         {
             Diamond.transform.position = go.transform.position;
             Diamond.gameObject.SetActive(true);
             Diamond.sprite = go.transform.Find("Icon").GetComponent<Image>().sprite;
 
-            Diamond.transform.DOJump(BigGemSlot.transform.position, 2, 2, 1).OnComplete(()=> {
+            Diamond.transform.DOJump(slot.transform.position, 2, 2, 1).OnComplete(()=> {
                 Diamond.gameObject.SetActive(false);
                 Diamond.transform.position = go.transform.position;
                 callBack();
@@ -546,7 +545,7 @@ namespace Level3
 
         public void OnChangeGem1(GameObject go)
         {
-            DiamondShow(go, ()=> {
+            DiamondShow(go, BigGemSlot, ()=> {
                 AudioManager.Instance.PlaySoundEffect("bulb");
                 int index = DisplayGameObjects.GetIndexInParent(go);
                 // The picked item's index among its siblings becomes the slot's displayIndex, so
@@ -587,7 +586,7 @@ namespace Level3
 
         public void OnChangeGem2(GameObject go)
         {
-            DiamondShow(go, () => {
+            DiamondShow(go, SmallGemSlot, () => {
                 AudioManager.Instance.PlaySoundEffect("bulb");
                 int index = DisplayGameObjects.GetIndexInParent(go);
                 SmallGemSlot.displayIndex = index;

@@ -222,7 +222,7 @@ namespace Level4
                             RulerTool.AddCollider(target, target.transform.Find("Arrow").gameObject);
                             LevelPageManager.Instance.uiController.ShowHandTip(RulerTool.transform.position, target.transform.position, 0.5f);
                         });
-                        PlayAnimation("2shoulderstandby");
+                        PlayAnimation("2shoulderstandby", true);
                     });
                     break;
                 case PositionEnum.Arm:
@@ -888,7 +888,7 @@ namespace Level4
                     // reset for the same reason as the other finishing paths.
                     preClothType = ClothTypeEnum.ClothLarge;
                     isInRoom = false;
-                    PlayAnimation("8wedding veil11_4standby");
+                    PlayAnimation("8wedding veil11_4standby", true);
                     ShowEvaluate();
                 });
             }

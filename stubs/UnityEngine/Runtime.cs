@@ -12,7 +12,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        Android = 11, LinuxPlayer = 13
+        IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
     }
 
     // ---------------------------------------------------------------- assets
