@@ -285,15 +285,15 @@ public abstract class GamePageManager : BasePageManager
 		// Already unlocked scenes call the callback at once. Otherwise the popup calls it after
 		// unlocking.
 		if (!UnlockManager.instance.GetMapSceneUnlockStatus (sceneId)) {
-			Transform objPerfab = Resources.Load<Transform> ("SceneLocked");
-			Transform obj = (Transform)GameObject.Instantiate (objPerfab);
+			Transform objPrefab = Resources.Load<Transform> ("SceneLocked");
+			Transform obj = (Transform)GameObject.Instantiate (objPrefab);
 			ScenLockedController c = obj.GetComponent<ScenLockedController> ();
 			c.unlockId = sceneId;
 			c.removed = onLockRemoved;
 			// Needs an object tagged "Canvas". It goes last in the hierarchy so it draws above the
 			// other UI.
-			Transform canva = GameObject.FindWithTag ("Canvas").transform;
-			obj.SetParent (canva);
+			Transform canvas = GameObject.FindWithTag ("Canvas").transform;
+			obj.SetParent (canvas);
 			obj.SetAsLastSibling ();
 			obj.localScale = Vector3.one;
 			obj.localPosition = Vector3.zero;

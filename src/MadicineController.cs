@@ -114,11 +114,11 @@ public class MadicineController : BasePopUp
                 // The tool's object name must be an integer (int.Parse throws otherwise). It
                 // becomes the display index of every slot under this madicines entry; e.g. a tool
                 // named "2" shows display 2.
-                var paraent = int.Parse(tool.name);
+                var displayIndex = int.Parse(tool.name);
                 foreach (Transform m in madicines[finishNum])
                 {
                     var slot = m.GetComponent<Bone2D.Slot>();
-                    slot.displayIndex = paraent;
+                    slot.displayIndex = displayIndex;
                 }
                 // Unity defers Destroy until the end of the frame, so tool is still usable on the
                 // lines below.

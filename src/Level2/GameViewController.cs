@@ -131,9 +131,9 @@ namespace Level2
         public void ZoomInHead( Action callback = null)
         {
             float zoomTime = 2f;
-            Ease zoomEasy = Ease.OutQuad;
-            container.DOScale(1.3f, zoomTime).SetEase(zoomEasy);
-            container.DOLocalMove(new Vector3(0.2f, -0.5f, 0), zoomTime).SetEase(zoomEasy).OnComplete(
+            Ease zoomEase = Ease.OutQuad;
+            container.DOScale(1.3f, zoomTime).SetEase(zoomEase);
+            container.DOLocalMove(new Vector3(0.2f, -0.5f, 0), zoomTime).SetEase(zoomEase).OnComplete(
                 ()=> {
                     if (callback != null)
                     {
@@ -141,8 +141,8 @@ namespace Level2
                     }
                 });
 
-            bg.DOScale(1.2f, zoomTime).SetEase(zoomEasy);
-            bg.DOLocalMove(new Vector3(0.2f, 0.5f, 0), zoomTime).SetEase(zoomEasy);
+            bg.DOScale(1.2f, zoomTime).SetEase(zoomEase);
+            bg.DOLocalMove(new Vector3(0.2f, 0.5f, 0), zoomTime).SetEase(zoomEase);
         }
 
         /// <summary>
@@ -152,10 +152,10 @@ namespace Level2
         public void ZoomOut(Action callback = null)
         {
             float zoomTime = 1.2f;
-            Ease zoomEasy = Ease.OutQuad;
+            Ease zoomEase = Ease.OutQuad;
 
-            container.DOScale(1f, zoomTime).SetEase(zoomEasy);
-            container.DOLocalMove(Vector3.zero, zoomTime).SetEase(zoomEasy).OnComplete(
+            container.DOScale(1f, zoomTime).SetEase(zoomEase);
+            container.DOLocalMove(Vector3.zero, zoomTime).SetEase(zoomEase).OnComplete(
                 () => {
                     if (callback != null)
                     {
@@ -163,8 +163,8 @@ namespace Level2
                     }
                 });
 
-            bg.DOScale(1f, zoomTime).SetEase(zoomEasy);
-            bg.DOLocalMove(Vector3.zero, zoomTime).SetEase(zoomEasy);
+            bg.DOScale(1f, zoomTime).SetEase(zoomEase);
+            bg.DOLocalMove(Vector3.zero, zoomTime).SetEase(zoomEase);
         }
 
 

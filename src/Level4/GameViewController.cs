@@ -523,7 +523,7 @@ namespace Level4
                     {
                         AudioManager.Instance.PlaySoundEffect("Vo/73", 1, 3.2f); AudioManager.Instance.PlaySoundEffect("scared", 1, 3.9f);
                         PlayWalkSound(2f);
-                        StopWalkSould(4f);
+                        StopWalkSound(4f);
                         BlingParticle.Play();
                         changeClohPath.DORestart(false);
                         PlayClothSound();
@@ -532,7 +532,7 @@ namespace Level4
                         PlayAnimation("8wedding veil1L_1_73", false, () =>
                         {
                             PlayWalkSound();
-                            StopWalkSould(3f);
+                            StopWalkSound(3f);
                             PlayCurtainSound(3f);
                             PlayAnimation("8wedding veil1L_2", false, () =>
                             {
@@ -568,12 +568,12 @@ namespace Level4
                         PlayClothSound();
                         AudioManager.Instance.PlaySoundEffect("Vo/74", 1,3.4f);
                         PlayWalkSound(2f);
-                        StopWalkSould(4.9f);
+                        StopWalkSound(4.9f);
                         PlayCurtainSound();
                         PlayAnimation("10wedding veilS3_1_74", false, () =>
                         {
                             PlayWalkSound(1.5f);
-                            StopWalkSould(4.7f);
+                            StopWalkSound(4.7f);
                             PlayCurtainSound(4.7f);
                             PlayAnimation("10wedding veilS3_2", false, () =>
                             {
@@ -596,7 +596,7 @@ namespace Level4
 
             WalkIn(()=> {
                 PlayWalkSound(2f);
-                StopWalkSould(6.3f);
+                StopWalkSound(6.3f);
                 BlingParticle.Play();
                 changeClohPath.DORestart(false);
                 PlayClothSound();
@@ -639,25 +639,25 @@ namespace Level4
                     case ClothTypeEnum.Shoe:
                         animStr = "7walk";
                         PlayWalkSound();
-                        StopWalkSould(5.8f);
+                        StopWalkSound(5.8f);
                         PlayCurtainSound(5.8f);
                         break;
                     case ClothTypeEnum.ClothLarge:
                         animStr = "8wedding veil11_7";
                         PlayWalkSound();
-                        StopWalkSould(5f);
+                        StopWalkSound(5f);
                         PlayCurtainSound(5.1f);
                         break;
                     case ClothTypeEnum.ClothSmall:
                         animStr = "10wedding veil3_7";
                         PlayWalkSound();
-                        StopWalkSould(5f);
+                        StopWalkSound(5f);
                         PlayCurtainSound(5f);
                         break;
                     default:
                         animStr = "9wedding veil2_5";
                         PlayWalkSound();
-                        StopWalkSould(5.2f);
+                        StopWalkSound(5.2f);
                         PlayCurtainSound(5.7f);
                         break;
                 }
@@ -840,7 +840,7 @@ namespace Level4
         }
         #endregion
 
-        #region Overloope
+        #region Belt and Bow
         void OnBeltTouch()
         {
             LevelPageManager.Instance.uiController.ShowSecondPopup<BeltPopup>("BeltPopup", BeltTouch.transform);
@@ -875,7 +875,7 @@ namespace Level4
             if (isFinish)
             {
                 PlayWalkSound(2f);
-                StopWalkSould(6.3f);
+                StopWalkSound(6.3f);
                 BlingParticle.Play();
                 changeClohPath.DORestart(false);
                 AudioManager.Instance.PlaySoundEffect("UI/shiny_3", 1, 0.5f);
@@ -927,7 +927,7 @@ namespace Level4
         /// Not gated by isFinishCloth: a stop that runs after the finish still only stops the walk
         /// loop.
         /// </summary>
-        void StopWalkSould(float delay =0)
+        void StopWalkSound(float delay =0)
         {
             StartCoroutine(DelayCallBack(delay, () => {
                 AudioManager.Instance.StopMusicByPath("walk");
@@ -940,7 +940,7 @@ namespace Level4
             {
                 LevelPageManager.Instance.PlayQuanpingRandomBigParticleAt(bg.position, true);
                 PlayWalkSound(3.1f);
-                StopWalkSould(6.3f);
+                StopWalkSound(6.3f);
                 BlingParticle.Play();
                 changeClohPath.DORestart(false);
                 AudioManager.Instance.PlaySoundEffect("UI/shiny_3", 1, 0.5f);
