@@ -10,7 +10,7 @@ public class CreatSecondIcons : MonoBehaviour {
 	public Transform SecondIcons;
 	[Header("【图集路径】")]
 	public string AtlasPath = "Assets/_Game/Scenes/Level5/Texture";
-	private string back = ".png";
+	private string fileExtension = ".png";
 	[Header("【图标缩放比例】")]
 	public float Scale = 1f;
 	[Header("【偏移】")]
@@ -33,8 +33,8 @@ public class CreatSecondIcons : MonoBehaviour {
 		iconLists.Clear();
 		for (int i = 0; i < endIndex; i++) {
 			Texture2D icon = null;
-			icon = UnityEditor.AssetDatabase.LoadAssetAtPath<Texture2D>(AtlasPath + "/" + IconName + "_" + string.Format("{0:D2}", i + 1) + back);
-			Sprite sprite = UnityEditor.AssetDatabase.LoadAssetAtPath<Sprite>(AtlasPath + "/" + IconName + "_" + string.Format("{0:D2}", i + 1) + back);
+			icon = UnityEditor.AssetDatabase.LoadAssetAtPath<Texture2D>(AtlasPath + "/" + IconName + "_" + string.Format("{0:D2}", i + 1) + fileExtension);
+			Sprite sprite = UnityEditor.AssetDatabase.LoadAssetAtPath<Sprite>(AtlasPath + "/" + IconName + "_" + string.Format("{0:D2}", i + 1) + fileExtension);
 			if (sprite != null)
 				Debug.Log(sprite.name);
 			//取消1，从0开始//规则要用大概命名

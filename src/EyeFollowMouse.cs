@@ -39,18 +39,18 @@ public class EyeFollowMouse : MonoBehaviour
 		if (Input.GetMouseButton (0)) {
 			// Normalized, so the goal is at most one unit from the current position, then clamped
 			// to the box around m_Pos.
-			Vector3 target = Camera.main.ScreenToWorldPoint (Input.mousePosition) - transform.position;
-			target.z = 0;
-			target = target.normalized;
-			Vector3 MousePos = transform.localPosition + target;
+			Vector3 direction = Camera.main.ScreenToWorldPoint (Input.mousePosition) - transform.position;
+			direction.z = 0;
+			direction = direction.normalized;
+			Vector3 goalPos = transform.localPosition + direction;
 
-			MousePos.x = Mathf.Clamp (MousePos.x, m_MinX, m_MaxX);
-			MousePos.y = Mathf.Clamp (MousePos.y, m_MinY, m_MaxY);
-			MousePos.z = transform.localPosition.z;
+			goalPos.x = Mathf.Clamp (goalPos.x, m_MinX, m_MaxX);
+			goalPos.y = Mathf.Clamp (goalPos.y, m_MinY, m_MaxY);
+			goalPos.z = transform.localPosition.z;
 
 			// The lerp factor is damp times deltaTime. At 60 fps, followDamp 2 gives about 0.033
 			// per frame.
-			transform.localPosition = Vector3.Lerp (transform.localPosition, MousePos, followDamp * Time.deltaTime);
+			transform.localPosition = Vector3.Lerp (transform.localPosition, goalPos, followDamp * Time.deltaTime);
 		} else {
 			transform.localPosition = Vector3.Lerp (transform.localPosition, m_Pos, backDamp * Time.deltaTime);
 		}

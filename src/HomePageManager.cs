@@ -132,8 +132,8 @@ public class HomePageManager : GamePageManager {
 	public void OnClickReset(){
 		ConfirmPopUpController alert=ConfirmPopUpController.CreateAlert();
 		alert.txtInfo.fontSize+=5;
-		alert.Show ("Reset all progress?", (bool obj) => {
-			if(obj){
+		alert.Show ("Reset all progress?", (bool result) => {
+			if(result){
 				UnlockManager.instance.ResetMapLevel();
 			}
 		});

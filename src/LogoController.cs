@@ -4,10 +4,10 @@ using DG.Tweening;
 
 
 public class LogoController : MonoBehaviour,IPointerClickHandler {
-	float m_sc;
+	float m_Scale;
 	// Use this for initialization
 	void Start () {
-		m_sc = 1;
+		m_Scale = 1;
 	}
 	
 	public void OnPointerClick (PointerEventData eventData)
@@ -15,9 +15,9 @@ public class LogoController : MonoBehaviour,IPointerClickHandler {
 		// Disabled during the squash tween; the bounce keeps x*y close to the original scale.
 		enabled = false;
 		Sequence seq = DOTween.Sequence ();
-		seq.Append (transform.DOScale (new Vector3 (m_sc + 0.05f, m_sc - 0.05f, 1), 0.15f));
-		seq.Append (transform.DOScale (new Vector3 (m_sc - 0.05f, m_sc + 0.05f, 1), 0.2f));
-		seq.Append (transform.DOScale (new Vector3 (m_sc, m_sc, 1), 0.15f));
+		seq.Append (transform.DOScale (new Vector3 (m_Scale + 0.05f, m_Scale - 0.05f, 1), 0.15f));
+		seq.Append (transform.DOScale (new Vector3 (m_Scale - 0.05f, m_Scale + 0.05f, 1), 0.2f));
+		seq.Append (transform.DOScale (new Vector3 (m_Scale, m_Scale, 1), 0.15f));
 		seq.Play ();
 		seq.OnComplete (()=>{
 			enabled=true;

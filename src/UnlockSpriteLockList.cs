@@ -20,11 +20,11 @@ public class UnlockSpriteLockList : MonoBehaviour {
 	{
 		// Only direct children are checked; deeper SpriteTouchLock components are not unlocked.
 		for (int i=0; i<transform.childCount; i++) {
-			Transform tms=transform.GetChild(i);
-			SpriteTouchLock stl=tms.GetComponent<SpriteTouchLock>();
-			if(stl!=null)
+			Transform child=transform.GetChild(i);
+			SpriteTouchLock touchLock=child.GetComponent<SpriteTouchLock>();
+			if(touchLock!=null)
 			{
-				stl.Unlock(false);
+				touchLock.Unlock(false);
 			}
 			
 		}

@@ -19,11 +19,11 @@ public class UnlockToolIconList : MonoBehaviour {
 	{
 		// Only direct children are scanned for ToolIconButton.
 		for (int i=0; i<transform.childCount; i++) {
-			Transform tms=transform.GetChild(i);
-			ToolIconButton stl=tms.GetComponent<ToolIconButton>();
-			if(stl!=null)
+			Transform child=transform.GetChild(i);
+			ToolIconButton iconButton=child.GetComponent<ToolIconButton>();
+			if(iconButton!=null)
 			{
-				stl.Unlock(false);
+				iconButton.Unlock(false);
 			}
 			
 		}

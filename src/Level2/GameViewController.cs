@@ -51,13 +51,13 @@ namespace Level2
             };
 
             // The second argument is matched against story node names as exact strings.
-            startStory.OnPlayAnimationCallBack +=(GameObject arg1, string arg2)=>
+            startStory.OnPlayAnimationCallBack +=(GameObject gameobj, string node)=>
             {
-                if (arg2.Equals("24"))
+                if (node.Equals("24"))
                 {
                     flash.Play();
                 }
-                if (arg2.Equals("25"))
+                if (node.Equals("25"))
                 {
                     // The flash stops 5 s after node "25". The particle for the same node is
                     // started by the later check.
@@ -66,11 +66,11 @@ namespace Level2
                         flash.Stop();                        
                     }));
                 }
-                if (arg2.Equals("29"))
+                if (node.Equals("29"))
                 {
                     PlayBgMusicGently("BGM/bgm_getting_herbs");
                 }
-                if (arg2.Equals("25"))
+                if (node.Equals("25"))
                 {
                     particle.Play();
                 }

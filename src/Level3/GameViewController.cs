@@ -84,14 +84,14 @@ namespace Level3
                     PlayBgMusicGently("BGM/BGM_LV5game_story2", true);
             };
 
-            startStory.OnPlayAnimationCallBack += (arg1, arg2) => {
+            startStory.OnPlayAnimationCallBack += (gameobj, node) => {
                 // "48" and "49" are animation keys reported by the story. They are compared as
                 // text.
-                if(arg2.Equals("48"))
+                if(node.Equals("48"))
                 {
                     heart.Play();
                 }
-                if (arg2.Equals("49"))
+                if (node.Equals("49"))
                 {
                     // The music already switched at key "49", so the end-of-story handler is told
                     // not to switch it again.
@@ -167,31 +167,31 @@ namespace Level3
         /// </summary>
         public void ZoomInHead(System.Action callback = null)
         {
-            float delay = 2f;
+            float zoomTime = 2f;
             Ease ease = Ease.OutQuad;
-            container.DOScale(1.3f, delay).SetEase(ease);
-            container.DOLocalMove(new Vector3(0.2f, -0.5f, 0), delay).SetEase(ease).OnComplete(() => {
+            container.DOScale(1.3f, zoomTime).SetEase(ease);
+            container.DOLocalMove(new Vector3(0.2f, -0.5f, 0), zoomTime).SetEase(ease).OnComplete(() => {
                 if (callback != null)
                     callback();
             });
 
-            bg.DOScale(1.2f, delay).SetEase(ease);
-            bg.DOLocalMove(new Vector3(0.2f, 0.5f, 0), delay).SetEase(ease);
+            bg.DOScale(1.2f, zoomTime).SetEase(ease);
+            bg.DOLocalMove(new Vector3(0.2f, 0.5f, 0), zoomTime).SetEase(ease);
         }
 
 
         public void ZoomOut(System.Action callback = null)
         {
-            float delay = 1.2f;
+            float zoomTime = 1.2f;
             Ease ease = Ease.OutQuad;
-            container.DOScale(1f, delay).SetEase(ease);
-            container.DOLocalMove(Vector3.zero, delay).SetEase(ease).OnComplete(() => {
+            container.DOScale(1f, zoomTime).SetEase(ease);
+            container.DOLocalMove(Vector3.zero, zoomTime).SetEase(ease).OnComplete(() => {
                 if (callback != null)
                     callback();
             }) ;
 
-            bg.DOScale(1f, delay).SetEase(ease);
-            bg.DOLocalMove(Vector3.zero, delay).SetEase(ease);
+            bg.DOScale(1f, zoomTime).SetEase(ease);
+            bg.DOLocalMove(Vector3.zero, zoomTime).SetEase(ease);
         }
 
 
@@ -632,15 +632,15 @@ namespace Level3
             // The handlers are added after StartStory. If the story could end at once, OnGameDone
             // would be missed.
             finishStory.OnStoryEnd += OnGameDone;
-            finishStory.OnPlayAnimationCallBack += (arg1, arg2) => {
-                if (arg2.Equals("62_1"))
+            finishStory.OnPlayAnimationCallBack += (gameobj, node) => {
+                if (node.Equals("62_1"))
                 {
                     flish.Play();
                     // "62_1" and "62_2" are animation keys from the finish story. The heart effect
                     // is delayed 2 s after "62_2".
                     AudioManager.Instance.PlaySoundEffect("UI/shiny_2",1f, 6.5f);
                 }
-                if (arg2.Equals("62_2"))
+                if (node.Equals("62_2"))
                 {
                     StartCoroutine(DelayCallBack(2f, () => {
                         heart.Play();

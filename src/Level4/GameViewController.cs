@@ -189,14 +189,14 @@ namespace Level4
         /// clip has that name, the delay stays 0 and the callback runs on the next coroutine step.
         /// If several match, the last one's duration is used.
         /// </summary>
-        void PlayAnimation(string armName, bool loop = false, System.Action callBack = null)
+        void PlayAnimation(string animName, bool loop = false, System.Action callBack = null)
         {
             dressArm.AnimationState.ClearTracks();
-            dressArm.PlayAnimation(armName, loop);
+            dressArm.PlayAnimation(animName, loop);
             float time = 0f;
             foreach (var item in dressArm.skeleton.Data.animations)
             {
-                if (item.name.Equals(armName))
+                if (item.name.Equals(animName))
                 {
                     time = item.duration;
                 }
@@ -348,9 +348,9 @@ namespace Level4
                     StartCoroutine(DelayCallBack(2f, () =>
                     {
                         LevelPageManager.Instance.PlayRandomSoundImmediately();
-                        Transform go = SizeNumberUI.Find(string.Format("numberGroup/number{0}", rulerNum)).transform;
-                        go.gameObject.SetActive(true);
-                        LevelPageManager.Instance.PlayQuanpingRandomSmallParticleAt(go.position, true);
+                        Transform numberIcon = SizeNumberUI.Find(string.Format("numberGroup/number{0}", rulerNum)).transform;
+                        numberIcon.gameObject.SetActive(true);
+                        LevelPageManager.Instance.PlayQuanpingRandomSmallParticleAt(numberIcon.position, true);
                         // The fifth measurement, Leg, ends the ruler phase. Any lower count plays
                         // the next body part's intro.
                         if (rulerNum >= 5)
@@ -470,9 +470,9 @@ namespace Level4
         /// Only "M" fits. It opens the cloth panel and enables its back button. Wrong sizes play a
         /// joke clip and then reopen the size panel.
         /// </summary>
-        void OnShoeSizeClick(string n)
+        void OnShoeSizeClick(string size)
         {
-            switch (n)
+            switch (size)
             {
                 case "S":
                     AudioManager.Instance.PlaySoundEffect("Vo/74", 1);
@@ -499,7 +499,7 @@ namespace Level4
                     break;
                 // Any other button name is logged and nothing else happens.
                 default:
-                    Debug.LogError(n);
+                    Debug.LogError(size);
                     break;
             }
         }
@@ -514,9 +514,9 @@ namespace Level4
         /// Size "L" on the large dress plays the oversized-dress gag. Any other size walks in and
         /// then waits for the belt to be fitted through BeltTouch.
         /// </summary>
-        void OnClothLargeSizeClick(string n)
+        void OnClothLargeSizeClick(string size)
         {
-            switch (n)
+            switch (size)
             {
                 case "L":
                     WalkIn(() =>
@@ -556,9 +556,9 @@ namespace Level4
         /// Size "S" on the small dress plays the gag. Any other size walks in and waits for the bow
         /// through BowTouch.
         /// </summary>
-        void OnClothSmallSizeClick(string n)
+        void OnClothSmallSizeClick(string size)
         {
-            switch (n)
+            switch (size)
             {
                     
                 case "S":
@@ -812,23 +812,23 @@ namespace Level4
         /// </summary>
         void InitSizeUI(ClothTypeEnum type)
         {
-            string value = "S";
+            string hiddenSize = "S";
             switch (type)
             {
                 case ClothTypeEnum.ClothLarge:
-                value = "S";
+                hiddenSize = "S";
                     break;
                 case ClothTypeEnum.ClothSmall:
-                    value = "L";
+                    hiddenSize = "L";
                     break;
                 default:
-                    value = string.Empty;
+                    hiddenSize = string.Empty;
                     break;
             }
 
             foreach (Transform item in SizeGroup)
             {
-                if (item.name.Equals(value))
+                if (item.name.Equals(hiddenSize))
                 {
                     item.gameObject.SetActive(false);
                 }

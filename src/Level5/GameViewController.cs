@@ -61,9 +61,9 @@ namespace Level5 {
                     callBack();
                     PlayBgMusicGently("BGM/BGM_LV5game_story2");
                 };
-                startStory.OnPlayAnimationCallBack += (arg1, arg2) => {
+                startStory.OnPlayAnimationCallBack += (gameobj, node) => {
                     // The music switches when the story timeline reports animation "79".
-                    if (arg2.Equals("79")) {
+                    if (node.Equals("79")) {
                         PlayBgMusicGently("BGM/LV5_bgm_bad");
                     }
                 };
@@ -316,10 +316,10 @@ namespace Level5 {
             // The story delays its dialogue by 0.2 s, so handlers attached after StartStory are in
             // place before any timeline event.
             finishStory.OnStoryEnd += OnGameDone;
-            finishStory.OnPlayAnimationCallBack += (arg1, arg2) =>
+            finishStory.OnPlayAnimationCallBack += (gameobj, node) =>
             {
                 // On "84" the wedding music and all three particle systems start.
-                if (arg2.Equals("84"))
+                if (node.Equals("84"))
                 {
                     PlayBgMusicGently("BGM/BGM_wedding");
                     PointParticle.Play();
@@ -327,7 +327,7 @@ namespace Level5 {
                     boomParticle2.Play();
                 }
                 // On "86" the music changes and the bursts stop. PointParticle keeps playing.
-                if (arg2.Equals("86"))
+                if (node.Equals("86"))
                 {
                     PlayBgMusicGently("BGM/LV5_bgm_bad");
                     boomParticle1.Stop();
