@@ -66,7 +66,7 @@ public class ArmController : BasePopUp {
 		ShowParticle (tool.transform.position);
 		tool.GetComponentInParent<Bone2D.Slot>().displayIndex = 1;
 		// Reads the parent before Destroy, which takes effect only at the end of the frame.
-		Shake (tool.transform.parent.Find (tool.name).transform, () => {}, 0.0007f, 1f);
+		Shake (tool.transform.parent.Find (tool.name), () => {}, 0.0007f, 1f);
 		Destroy (tool.gameObject);
 		StartCoroutine (DelayCallFunc (0.5f, InitBloodTouch));
 		// Still valid here because Destroy is deferred.

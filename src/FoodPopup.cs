@@ -86,8 +86,8 @@ public class FoodPopup : BasePopUp
         base.OnShow();
         // The shakes draw attention to the items. The hand tip starts only after the cream shake
         // ends.
-        Shake(container.Find("Content/Appay (1)").transform, () => { }, 10);
-        Shake(container.Find("Content/cake/slots/cake_cream/cake_cream").transform, () => {
+        Shake(container.Find("Content/Appay (1)"), () => { }, 10);
+        Shake(container.Find("Content/cake/slots/cake_cream/cake_cream"), () => {
             handUITip.gameObject.SetActive(true);
             // The tip moves by a relative offset eight times, then hides itself.
             handUITip.transform.DOLocalMove(new Vector3(150,300), 1).SetRelative().SetLoops(8).OnComplete(() => { handUITip.gameObject.SetActive(false); });

@@ -286,7 +286,7 @@ public abstract class GamePageManager : BasePageManager
 		// unlocking.
 		if (!UnlockManager.instance.GetMapSceneUnlockStatus (sceneId)) {
 			Transform objPrefab = Resources.Load<Transform> ("SceneLocked");
-			Transform obj = (Transform)GameObject.Instantiate (objPrefab);
+			Transform obj = GameObject.Instantiate (objPrefab);
 			ScenLockedController c = obj.GetComponent<ScenLockedController> ();
 			c.unlockId = sceneId;
 			c.removed = onLockRemoved;

@@ -80,7 +80,7 @@ public class HomePageManager : GamePageManager {
 		// Waits out the intro animation before switching to the looping standby track.
 		yield return new WaitForSeconds(6.667f);
 		skAnimation.state.SetAnimation(1,"starpagestandby",true);
-		logo.gameObject.SetActive (true);
+		logo.SetActive (true);
 
 		AudioManager.Instance.PlaySoundEffect("drop",1,0.7f);
 
@@ -111,7 +111,7 @@ public class HomePageManager : GamePageManager {
 		btnMore.GetComponent<UIEffect> ().show ();
 
 		yield return new WaitForSeconds (1.5f);
-		yield return	btnPlay.transform.DOScale (Vector3.one * 1f, 0.5f).SetEase(Ease.OutBack).WaitForCompletion ();
+		yield return	btnPlay.transform.DOScale (Vector3.one, 0.5f).SetEase(Ease.OutBack).WaitForCompletion ();
 		// The button is clickable only after its scale-in completes, so it cannot be pressed while
 		// invisible.
 		btnPlay.GetComponent<Button>().enabled=true;

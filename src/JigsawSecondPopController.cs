@@ -99,7 +99,7 @@ public class JigsawSecondPopController : BasePopUp
             // something else hides it.
             handUITip.transform.position = bottomPartsPoints.GetChild(0).position;
             handUITip.gameObject.SetActive(true);
-            handUITip.transform.DOMove(topPartsPoints.GetChild(0).transform.position, 2.0f).SetLoops(-1, LoopType.Restart);
+            handUITip.transform.DOMove(topPartsPoints.GetChild(0).position, 2.0f).SetLoops(-1, LoopType.Restart);
         }
     }
 
@@ -136,7 +136,7 @@ public class JigsawSecondPopController : BasePopUp
             {
                 AudioManager.Instance.PlaySoundEffect(placeSoundName);
             }
-            doneParticle.transform.position = part.transform.position;
+            doneParticle.transform.position = part.position;
             doneParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
 
@@ -163,7 +163,7 @@ public class JigsawSecondPopController : BasePopUp
     /// </summary>
     void ShowStringTool()
     {
-        foreach (Transform part in topParts.transform)
+        foreach (Transform part in topParts)
         {
             part.GetComponent<Image>().DOFade(0, 0.3f);
         }

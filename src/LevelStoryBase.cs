@@ -115,7 +115,7 @@ public class LevelStoryBase : MonoBehaviour
                 }
                 else
                 {
-                    _interactionGo.Add(item.interaction, go.gameObject);
+                    _interactionGo.Add(item.interaction, go);
                     go.SetActive(false);
                     go.transform.localScale = Vector3.one;
                     SpriteTouch touch = go.GetComponent<SpriteTouch>();

@@ -284,8 +284,7 @@ public class NeedleController : BasePopUp
     {
         base.OnShow();
         ShowToolTip(NeedleTool);
-        var ts = NeedleTool.colliders;
-        foreach(var t in ts){
+        foreach(var t in NeedleTool.colliders){
             t.GetComponentInChildren<ParticleSystem>().Play();
         }
     }

@@ -62,8 +62,7 @@ namespace GameUtils
 		{
 			// Out-of-range indexes give an empty string. A negative index is not checked.
 			if (animIndex < anim.skeleton.Data.animations.Count) {
-				var animName = anim.skeleton.Data.animations.Items [animIndex].name;
-				return animName;
+				return anim.skeleton.Data.animations.Items [animIndex].name;
 			}
 			return string.Empty;
 		}

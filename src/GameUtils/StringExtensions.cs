@@ -38,8 +38,7 @@ namespace GameUtils
 				return input;
 
 			// Only the first character changes. The rest keeps its original case.
-			var output = input [0].ToString ().ToUpper () + input.Substring (1);
-			return output;
+			return input [0].ToString ().ToUpper () + input.Substring (1);
 		}
 	}
 }

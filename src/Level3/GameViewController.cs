@@ -106,13 +106,13 @@ namespace Level3
         {
             // These slot paths must exist under baseArm, or Find returns null and GetComponent
             // throws here in Awake.
-            silverwater3 = baseArm.Find("slots/silverwater3").GetComponent<Slot>(); ;
-            goldwater3 = baseArm.Find("slots/goldwater3").GetComponent<Slot>(); ;
-            silverwater2 = baseArm.Find("slots/silverwater2").GetComponent<Slot>(); ;
-            goldwater2 = baseArm.Find("slots/goldwater2").GetComponent<Slot>(); ;
+            silverwater3 = baseArm.Find("slots/silverwater3").GetComponent<Slot>();
+            goldwater3 = baseArm.Find("slots/goldwater3").GetComponent<Slot>();
+            silverwater2 = baseArm.Find("slots/silverwater2").GetComponent<Slot>();
+            goldwater2 = baseArm.Find("slots/goldwater2").GetComponent<Slot>();
 
-            latch1 = baseArm.Find("slots/latch1").GetComponent<Slot>(); ;
-            latch12 = baseArm.Find("slots/latch12").GetComponent<Slot>(); ;
+            latch1 = baseArm.Find("slots/latch1").GetComponent<Slot>();
+            latch12 = baseArm.Find("slots/latch12").GetComponent<Slot>();
 
             // The listeners are added once in Awake. Whether a touch is accepted depends only on
             // EnableSpriteTouch toggling it.

@@ -316,7 +316,7 @@ namespace Level4
                 Transform target = currentTarget.parent;
                 SpriteRenderer ruler2 = target.Find("ruler2").GetComponent<SpriteRenderer>();
                 SpriteRenderer ruler3 = target.Find("ruler3").GetComponent<SpriteRenderer>();
-                Transform targetPos = target.Find("targetPos").transform;
+                Transform targetPos = target.Find("targetPos");
 
                 LineDrag drag = ruler2.GetComponent<LineDrag>();
                 ruler2.enabled = true;
@@ -348,7 +348,7 @@ namespace Level4
                     StartCoroutine(DelayCallBack(2f, () =>
                     {
                         LevelPageManager.Instance.PlayRandomSoundImmediately();
-                        Transform numberIcon = SizeNumberUI.Find(string.Format("numberGroup/number{0}", rulerNum)).transform;
+                        Transform numberIcon = SizeNumberUI.Find(string.Format("numberGroup/number{0}", rulerNum));
                         numberIcon.gameObject.SetActive(true);
                         LevelPageManager.Instance.PlayQuanpingRandomSmallParticleAt(numberIcon.position, true);
                         // The fifth measurement, Leg, ends the ruler phase. Any lower count plays
@@ -495,7 +495,7 @@ namespace Level4
                         ShowBottomUI(BottomUI);
                         SizeUI.Find("BackButton").gameObject.SetActive(true);
 
-                    }); ;
+                    });
                     break;
                 // Any other button name is logged and nothing else happens.
                 default:

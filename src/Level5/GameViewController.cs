@@ -232,7 +232,7 @@ namespace Level5 {
             foreach (Transform iter in styleSlots[1].transform)
             {
                 // Scale is reset before each shake so repeated picks do not stack scale changes.
-                iter.transform.localScale = Vector3.one;
+                iter.localScale = Vector3.one;
                 Shake(iter);
             }
             
@@ -243,8 +243,7 @@ namespace Level5 {
         }
         public void OnStyleConfirmed()
         {
-            var toolTip = allToolsDic["StyleTool"].GetComponent<CollisionTriggerTool>();
-            toolTip.SetDragEnable(true);
+            allToolsDic["StyleTool"].GetComponent<CollisionTriggerTool>().SetDragEnable(true);
             SetToolDone("StyleTool", touchEnable: true, delay: 0);
             AudioManager.Instance.PlaySoundEffect("Vo/80");
             LevelPageManager.Instance.PlayQuanpingRandomBigParticleAt(bg.position, true);
