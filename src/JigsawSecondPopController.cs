@@ -125,7 +125,7 @@ public class JigsawSecondPopController : BasePopUp
 
             // The mask light and the part are looked up by the tool's name, so both must share
             // that name.
-            maskLightContainer.Find(tool.name).GetComponent<Image>().DOColor(new Color(1, 1, 1, 1), 0.2f);
+            maskLightContainer.Find(tool.name).GetComponent<Image>().DOColor(Color.white, 0.2f);
             // Parenting to the mask and zeroing position and scale snaps the part exactly onto its
             // slot, then it returns to topParts keeping that world position.
             part.SetParent(maskLightContainer.Find(tool.name));

@@ -218,7 +218,7 @@ namespace Level4
                             // The shoulder step wires target 0 here because this branch scales the
                             // ruler tool in. Later steps reuse ShowRulerTool, which fades the tool
                             // back in instead.
-                            CircleCollider2D target = rulerDragers[0].transform.parent.Find("rulerTarget").GetComponent<CircleCollider2D>();
+                            CircleCollider2D target = rulerDragers[(int)PositionEnum.Shoulder].transform.parent.Find("rulerTarget").GetComponent<CircleCollider2D>();
                             RulerTool.AddCollider(target, target.transform.Find("Arrow").gameObject);
                             LevelPageManager.Instance.uiController.ShowHandTip(RulerTool.transform.position, target.transform.position, 0.5f);
                         });
@@ -230,7 +230,7 @@ namespace Level4
                     {
                         PlayAnimation("3arm", false, () =>
                         {
-                            ShowRulerTool(1);
+                            ShowRulerTool((int)PositionEnum.Arm);
                             PlayAnimation("3armstandby", true);
                         });
                     });
@@ -240,7 +240,7 @@ namespace Level4
                     {
                         PlayAnimation("4chest", false, () =>
                         {
-                            ShowRulerTool(2);
+                            ShowRulerTool((int)PositionEnum.Chest);
                             PlayAnimation("4cheststandby", true);
                         });
                     });
@@ -250,7 +250,7 @@ namespace Level4
                     {
                         PlayAnimation("5waist", false, () =>
                         {
-                            ShowRulerTool(3);
+                            ShowRulerTool((int)PositionEnum.Waist);
                             PlayAnimation("5waiststandby", true);
                         });
                     });
@@ -260,7 +260,7 @@ namespace Level4
                     {
                         PlayAnimation("6leg", false, () =>
                         {
-                            ShowRulerTool(4);
+                            ShowRulerTool((int)PositionEnum.Leg);
                             PlayAnimation("6legstandby", true);
                         });
                     });
