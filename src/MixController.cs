@@ -39,7 +39,7 @@ public class MixController : BasePopUp
         // advances while the player drags, so dragging time is the progress.
         PlantArm.PlayAnimation("2animation", delegate
         {
-            needTouch1 = false;
+            needRub = false;
             OnMashineTouch();
             remind.SetActive(false);
         });
@@ -49,7 +49,7 @@ public class MixController : BasePopUp
     }
     void Update()
     {
-        // Polled every frame; needTouch1 decides whether dragging drives the animations.
+        // Polled every frame; needRub decides whether dragging drives the animations.
         RubEvent();
 
     }
@@ -57,13 +57,13 @@ public class MixController : BasePopUp
     {
         // Before the third tool and after finishing, this keeps the reminder hidden and the loop
         // sound stopped every frame.
-        if (!needTouch1)
+        if (!needRub)
         {
             remind.SetActive(false);
             AudioManager.Instance.StopMusicByPath("handle");
             return;
         }
-        if (needTouch1 && touchEvent.isMoving)
+        if (needRub && touchEvent.isMoving)
         {
             // needPlaySound makes the loop start once per drag. It is set again when the drag
             // stops.
@@ -132,7 +132,7 @@ public class MixController : BasePopUp
         // Counts tools applied. Dragging unlocks on the third, whatever order they come in.
         finishNum++;
         if (finishNum >= 3) {
-            needTouch1 = true;
+            needRub = true;
             remind.SetActive(true);
         }
     }
@@ -172,6 +172,6 @@ public class MixController : BasePopUp
         yield return new WaitForSeconds(1);
         Close();
     }
-    bool needTouch1 = false;
+    bool needRub = false;
     bool needPlaySound = true;
 }

@@ -54,7 +54,7 @@ public class PillController : BasePopUp
             {
                 Messenger.DispatchEvent<string, int>("event_set_progress_indicator_progress", "Pill", 1);
                 Messenger.DispatchEvent("event_hide_progress_indicator");
-                needTouch1 = false;
+                needRub = false;
                 KnifeTool.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack).OnComplete(delegate
                 {
                     ShowToolTip(KnifeTool);
@@ -71,13 +71,13 @@ public class PillController : BasePopUp
     }
     private void RubEvent()
     {
-        if (!needTouch1)
+        if (!needRub)
         {
             AudioManager.Instance.StopMusicByPath("bread");
             hand.SetActive(false);
             return;
         }
-        if (needTouch1 && touchEvent.isMoving)
+        if (needRub && touchEvent.isMoving)
         {
             if (needPlaySound) AudioManager.Instance.PlayMusic("bread", _destroyOtherMusics: false);
             needPlaySound = false;
@@ -88,7 +88,7 @@ public class PillController : BasePopUp
             {
                 progress = 1;
                 Messenger.DispatchEvent("event_hide_progress_indicator");
-                needTouch1 = false;
+                needRub = false;
                 KnifeTool.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack).OnComplete(delegate
                 {
                     ShowToolTip(KnifeTool);
@@ -238,6 +238,6 @@ public class PillController : BasePopUp
         Close();
     }
 
-    bool needTouch1 = true;
+    bool needRub = true;
     bool needPlaySound = true;
 }
