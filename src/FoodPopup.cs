@@ -15,7 +15,6 @@ public class FoodPopup : BasePopUp
     int finishNum = 0;
     bool _isFinished = false;
 
-    static System.Action sl;
     private void Awake()
     {
         brushTool.OnCheckComplete.AddListener(this.BrushFinish);

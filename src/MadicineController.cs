@@ -69,7 +69,6 @@ public class MadicineController : BasePopUp
         CommonToolLogicManager.Instance.HandleMoveToTarget(t, delegate
         {
             arm = t.GetComponentInChildren<Armature>();
-            int index = 0;
             AudioManager.Instance.PlaySoundEffect("openBottle", 1f, 0.2f);
             arm.PlayAnimation("2open", delegate
             {
@@ -223,6 +222,5 @@ public class MadicineController : BasePopUp
         yield return new WaitForSeconds(1);
         Close();
     }
-    private static System.Action pn;
 
 }
